@@ -1,0 +1,12 @@
+using System.Xml.Serialization;
+using System.Windows;
+using MLDBAccess;
+using RawSettingsCtrl;
+
+
+namespace JaldaVo
+{
+    public partial class MainView
+    {
+    }
+}
