@@ -1,4 +1,3 @@
-using BjSTools.Media.FFmpeg;
 using JaldaVo.Resources;
 using System;
 using System.IO;

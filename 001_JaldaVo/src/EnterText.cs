@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using IModel;
-using VPUserControlsLibary;
 using TranslationByMarkupExtension;
 using System.Reflection;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using SLCrossProcessData;
 using System.Data.SqlClient;
 using System.Windows.Media.Effects;
 using System.Security.Cryptography;

@@ -1,5 +1,3 @@
-using Microsoft.Expression.Media.Effects;
-using SLLib;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;

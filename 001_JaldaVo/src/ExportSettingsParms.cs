@@ -1,14 +1,9 @@
 using System;
 using System.Windows.Controls;
-using Xceed.Wpf.Toolkit;
 using System.Windows;
 using System.ComponentModel;
-using BjSTools.Drawing;
-using BjSTools.FFmpeg;
-using prideTra;
 using MTypes = prideTra.Types;
 using MLogging = prideTra.Logging;
-using MediaToolkit.Model;
 using System.Drawing.Imaging;
 
 namespace JaldaVo

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Threading;
-using Xceed.Wpf.Toolkit.Primitives;
 namespace JaldaVo
 {
     /// <summary>

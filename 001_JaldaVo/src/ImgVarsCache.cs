@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Threading;
-using TraceExtensions;
 
 namespace JaldaVo
 {

@@ -1,6 +1,5 @@
 using ADODB;
 using ADOX;
-using ControlLibrary;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Core;
 using Lucene.Net.Analysis.Util;

@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using JaldaVo.Lib;
-using JaldaVo.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,10 +1,6 @@
-using HwndExtensions;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using StudioLine.Extensions;
-using StudioLine.Json;
-using StudioLine.KIXImport;
 using System;
 using System.IO;
 using System.IO.Compression;

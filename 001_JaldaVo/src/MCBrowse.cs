@@ -1,8 +1,6 @@
-using BjSTools;
 using Lucene.Net.Documents;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Win32;
-using Microsoft.Xaml.Behaviors.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using JaldaVo.Nvidia;

@@ -26,7 +26,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using MediaToolkit.Util;
 using ValneNo;
 
 namespace JaldaVo

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
-using Sum.Interop.File;
 using TranslationByMarkupExtension;
 
 using System.Security.Cryptography.X509Certificates;

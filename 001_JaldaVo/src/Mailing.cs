@@ -1,7 +1,6 @@
 using System;
 using System.Data.OleDb;
 using System.Runtime.InteropServices;
-using Microsoft.Office;
 using Microsoft.Office.Interop.Outlook;
 
 namespace JaldaVo

@@ -1,7 +1,5 @@
 using System.Xml.Serialization;
 using System.Windows;
-using MLDBAccess;
-using RawSettingsCtrl;
 
 
 namespace JaldaVo

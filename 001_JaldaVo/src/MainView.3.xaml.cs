@@ -1,4 +1,3 @@
-using BjSTools;
 using System;
 using System.Linq;
 using System.Text;
@@ -15,17 +14,14 @@ using System.Text;
 using System.Windows.Markup;
 using System.IO;
 using Tasks = System.Threading.Tasks;
-using ScriptComponents;
 using System.Management;
 using System.Windows.Forms.Integration;
 using System.Globalization;
 using System.Threading;
 using System.Runtime.CompilerServices;
-using IWshRuntimeLibrary;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Dynamic;
-using JaldaVo.Testing;
 
 namespace JaldaVo
 {

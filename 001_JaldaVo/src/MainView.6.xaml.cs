@@ -1,7 +1,4 @@
-using BjSTools.Media.FFmpeg;
 using Microsoft.Win32;
-using MLDBAccess;
-using JaldaVo.MLServices;
 using JaldaVo.Win32;
 using System;
 using System.Data.SqlClient;
@@ -12,7 +9,6 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.ServiceModel;
 using System.Timers;
-using System.Web.UI.WebControls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

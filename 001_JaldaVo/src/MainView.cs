@@ -1,5 +1,4 @@
 using System;
-using welnonor.Tools;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -14,11 +13,8 @@ using System.Windows.Media.Imaging;
 using System.Windows.Interop;
 using System.Threading;
 using System.Linq;
-using StudioLine.ExtensionMethods;
-using _interopExplorer;
 using TranslationByMarkupExtension;
 using System.Reflection;
-using BjSTools.Img;
 using System.Windows.Forms.Integration;
 
 namespace JaldaVo

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
-using MahApps.Metro.Controls;
 using System.Xml.Linq;
 using System.Net.Http;
 using System.ServiceModel;
@@ -12,7 +11,6 @@ using System.Security.Cryptography;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
-using StudioLine.SchedulingPlugin.Data;
 using TranslationByMarkupExtension;
 
 namespace JaldaVo

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Threading;
-using StudioLinePluginInterface;
 
 namespace JaldaVo
 {

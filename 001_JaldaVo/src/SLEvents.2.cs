@@ -1,4 +1,3 @@
-using MLDBAccess;
 using System.Windows;
 
 namespace JaldaVo

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
-using ADODB;
 
 
 namespace JaldaVo

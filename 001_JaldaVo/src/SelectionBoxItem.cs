@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using JaldaVo.Win32;
 using System.Data.SqlTypes;
-using MLDBAccess;
 
 namespace JaldaVo
 {

@@ -1,4 +1,3 @@
-using MahApps.Metro.Controls;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows;
