@@ -164,7 +164,7 @@ namespace JaldaVo
                 // These assignments go by product only and ignore the rights check in
                 // UpdateButtons, so whichever of the two runs last decides whether Markers and
                 // RatingControl are shown.
-                Visibility MarkerVisibility = MainView.IsMinProduct(MainView.Product.QuaroViaPhotoClassic) ? Visibility.Visible : Visibility.Collapsed;
+                Visibility MarkerVisibility = MainView.IsMinProduct(MainView.Product.StudioLinePhotoClassic) ? Visibility.Visible : Visibility.Collapsed;
                 switch (value)
                 {
                     case Display.ImageArchive:

@@ -435,6 +435,11 @@ namespace JaldaVo
             }
         }
 
+        /// <summary>
+        /// Set by the host (SetImgVarsAutoIncrement in the bridge).
+        /// </summary>
+        public bool ImgVarsAutoIncrement { get; set; }
+
         public String SearchString
         {
             get { return QuickSearch.Text; }
