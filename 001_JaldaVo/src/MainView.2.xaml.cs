@@ -22,7 +22,6 @@ using Microsoft.Web.WebView2.Wpf;
 using System.Net.Http;
 using static System.Net.Mime.MediaTypeNames;
 using System.ServiceModel.Configuration;
-using static TreeViewLib.TreeScumVM;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Dynamic;
