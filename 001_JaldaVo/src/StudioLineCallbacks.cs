@@ -167,6 +167,14 @@ namespace JaldaVo
             return IntPtr.Zero;
         }
 
+        /// <summary>
+        /// Calls a function that takes a long integer and returns an IntPtr, as CallFuncInt does.
+        /// </summary>
+        public static IntPtr CallFuncLong(string Name, long id)
+        {
+            return CallFuncInt(Name, id);
+        }
+
 
         /// <summary>
         /// Calls a function that takes a long integer and three strings as parameters and returns an IntPtr.

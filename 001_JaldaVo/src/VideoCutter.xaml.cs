@@ -14,8 +14,8 @@ using System.Threading;
 using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Data;
-using SLAction = ThemeManager.SLAction;
-using SLRoutedEventCommands = ThemeManager.SLRoutedEventCommands;
+using SLAction = JaldaVo.SLAction;
+using SLRoutedEventCommands = JaldaVo.SLRoutedEventCommands;
 
 namespace JaldaVo
 {

@@ -891,7 +891,7 @@ namespace JaldaVo
 
         public void AddSLCallback(string funcName, IntPtr func, IntPtr obj, IntPtr arg)
         {
-            QuaroViaCallbacks.AddCallBack(funcName, func, obj, arg);
+            StudioLineCallbacks.AddCallBack(funcName, func, obj, arg);
         }
     }
 
