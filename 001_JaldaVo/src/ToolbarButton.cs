@@ -7,9 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 
-// The toolbar controls take their look from Themes/Generic.xaml.
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
-
 namespace JaldaVo
 {
     /// <summary>
@@ -27,9 +24,21 @@ namespace JaldaVo
         public static readonly DependencyProperty EventProperty =
             DependencyProperty.Register("Event", typeof(string), typeof(ToolbarButton), new UIPropertyMetadata(""));
 
-        static ToolbarButton()
+        private static ResourceDictionary _styles;
+
+        /// <summary>
+        /// The toolbar button styles of ToolbarButtonStyles.xaml, loaded once.
+        /// </summary>
+        internal static Style GetStyle(string key)
         {
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(ToolbarButton), new FrameworkPropertyMetadata(typeof(ToolbarButton)));
+            if (_styles == null)
+                _styles = new ResourceDictionary { Source = new Uri("/JaldaVo;component/ToolbarButtonStyles.xaml", UriKind.Relative) };
+            return (Style)_styles[key];
+        }
+
+        public ToolbarButton()
+        {
+            Style = GetStyle("ToolbarButtonStyle");
         }
 
         public ImageSource NormalImage
@@ -97,16 +106,16 @@ namespace JaldaVo
     }
 
     /// <summary>
-    /// Toolbar toggle button: the image properties of SLToggleButton, shown by Themes/Generic.xaml.
+    /// Toolbar toggle button: the image properties of SLToggleButton, shown by ToolbarButtonStyles.xaml.
     /// </summary>
     public class ToolbarToggleButton : SLToggleButton
     {
         public static readonly DependencyProperty EventProperty =
             DependencyProperty.Register("Event", typeof(string), typeof(ToolbarToggleButton), new UIPropertyMetadata(""));
 
-        static ToolbarToggleButton()
+        public ToolbarToggleButton()
         {
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(ToolbarToggleButton), new FrameworkPropertyMetadata(typeof(ToolbarToggleButton)));
+            Style = ToolbarButton.GetStyle("ToolbarToggleButtonStyle");
         }
 
         public string Event
