@@ -37,7 +37,14 @@ namespace JaldaVo
 
     public delegate void EnterTextValidationCallback(EnterTextValidationCallbackParms parms);
 
-    public delegate void UploadCallback(int nBytesSent, long nBytesTotal, long nContentLength, long pData);
-
     public delegate int ServiceFuncHandler(nint pData, int nCode, string sText);
+}
+
+namespace FtpPublishing
+{
+    /// <summary>
+    /// Upload progress callback of SLFtpConnectionSSL: bytes of this block, bytes sent so far,
+    /// content length and the caller's data.
+    /// </summary>
+    public delegate void UploadCallback(int nBytesSent, long nBytesTotal, long nContentLength, long pData);
 }
