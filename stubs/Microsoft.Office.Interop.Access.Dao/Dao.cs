@@ -1,0 +1,65 @@
+// Stands in for Microsoft.Office.Interop.Access.Dao: the Access database engine is not on this
+// machine, so these only let the calling code run; nothing is read or written.
+using System.Collections.Generic;
+
+namespace Microsoft.Office.Interop.Access.Dao
+{
+    public class DBEngine
+    {
+        public Database OpenDatabase(string Name)
+        {
+            return new Database();
+        }
+    }
+
+    public class Database
+    {
+        public Recordset OpenRecordset(string Name)
+        {
+            return new Recordset();
+        }
+
+        public void Close()
+        {
+        }
+    }
+
+    public class Recordset
+    {
+        public Fields Fields { get; } = new Fields();
+
+        public void AddNew()
+        {
+        }
+
+        public void Update(int UpdateType, bool Force)
+        {
+        }
+
+        public void Close()
+        {
+        }
+    }
+
+    public class Fields
+    {
+        private readonly Dictionary<object, Field> _fields = new Dictionary<object, Field>();
+
+        /// <summary>The field of that name or position, made on first use.</summary>
+        public Field this[object Item]
+        {
+            get
+            {
+                Field field;
+                if (!_fields.TryGetValue(Item, out field))
+                    _fields[Item] = field = new Field();
+                return field;
+            }
+        }
+    }
+
+    public class Field
+    {
+        public object Value { get; set; }
+    }
+}
