@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using HwndWrapper = HwndExtensions.HwndWrapper;
 using System.Net.Http.Headers;
 using System.Security.Cryptography;
 using System.Windows;

@@ -15,7 +15,6 @@ using System.ServiceModel.Channels;
 using JaldaVo.StudioLineTableAdapters;
 using static JaldaVo.StudioLine;
 using System.Windows.Interop;
-using static HwndExtensions.ParentWindowHandler;
 using System.Windows.Threading;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
