@@ -217,7 +217,7 @@ namespace JaldaVo
 			actH.Perform("GeoViewShow");
 			// A new host control is built on each check and disposed in CloseGeoExplorer, which
 			// also clears _GeoViewHandle.
-			slGeoViewControl = new BjSTools.Elements.ControlSLTreeHost(_GeoViewHandle, GeoViewHost.ActualWidth, GeoViewHost.ActualHeight, null);
+			slGeoViewControl = new ControlSLTreeHost(_GeoViewHandle, GeoViewHost.ActualWidth, GeoViewHost.ActualHeight, null);
 			GeoViewHost.Child = slGeoViewControl;
 			GeoViewHost.Visibility = Visibility.Visible;
 			ThumbsViewHost.Visibility = Visibility.Collapsed;

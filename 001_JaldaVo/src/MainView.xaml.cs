@@ -73,7 +73,7 @@ public partial class MainView : UserControl, IComponentConnector {
 		}
 	}
    
-	public RawSettingsCtrl.SLAction rawDlgAction {
+	public SLAction rawDlgAction {
 		get { return rawDlg.actH; }
 	}
 	public void UpdatePositions() {
