@@ -406,7 +406,7 @@ namespace JaldaVo
                     var dictContacts = new HashSet<string>();
                     foreach (var c in ret)
                     {
-                        foreach (var m in c.MailAddresses)
+                        foreach (var m in new[] { c.Emailadress })
                         {
                             if (!dictContacts.Contains(m.ToLower()))
                             {
