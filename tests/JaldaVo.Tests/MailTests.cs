@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using JaldaVo;
+using Xunit;
+
+namespace JaldaVo.Tests
+{
+    public class MailTests
+    {
+        // the check of MCSendMailWnd.OkClicked: one parsed address per '@' typed
+        private static bool PassesCountCheck(string sMailTo, Dictionary<string, string> parsed)
+        {
+            int ntoCount = sMailTo.Split('@').Length - 1;
+            return !((parsed.Count < 1) || (parsed.Count < ntoCount));
+        }
+
+        [Fact]
+        public void ParseMailAdresses_reads_plain_and_named_addresses()
+        {
+            string sMailTo = "anna@example.org; \nBen Miller <ben@example.net>";
+            Dictionary<string, string> parsed = SLMailContacts.ParseMailAdresses(sMailTo);
+
+            Assert.Equal(2, parsed.Count);
+            Assert.Equal("", parsed["anna@example.org"]);
+            Assert.Equal("Ben Miller", parsed["ben@example.net"]);
+            Assert.True(PassesCountCheck(sMailTo, parsed));
+        }
+
+        [Fact]
+        public void ParseMailAdresses_leaves_out_a_bad_entry_so_the_count_check_fails()
+        {
+            string sMailTo = "anna@example.org, ben@ example.net";
+            Dictionary<string, string> parsed = SLMailContacts.ParseMailAdresses(sMailTo);
+
+            Assert.Equal(new[] { "anna@example.org" }, parsed.Keys);
+            Assert.False(PassesCountCheck(sMailTo, parsed));
+        }
+
+        [Fact]
+        public void InputMailAdressList_finds_the_address_at_a_position_and_the_next_one()
+        {
+            InputMailAdressList list = new InputMailAdressList();
+            list.UpdateMailAdressList("anna@example.org; Ben <ben@example.net>", -1);
+
+            InputMailAdress first = list.GetMailAdrFromPos(3);
+            Assert.Equal(0, first._nFromPos);
+            Assert.Equal("anna@example.org; ", first._sMailAdress);
+            Assert.Equal("anna@example.org".Length, first._nLen);
+
+            InputMailAdress next = list.GetNextAdrFromPos(1);
+            Assert.Equal("Ben <ben@example.net>", next._sMailAdress);
+            Assert.Equal(18, next._nFromPos);
+            Assert.True(first._bIsValid && next._bIsValid);
+
+            Assert.Null(list.GetMailAdrFromPos(100));
+            Assert.Null(list.GetNextAdrFromPos(19));
+        }
+
+        [Fact]
+        public void InputMailAdressList_reports_the_first_invalid_address()
+        {
+            InputMailAdressList list = new InputMailAdressList();
+            list.UpdateMailAdressList("anna@example.org; ben@@example.net", -1);
+
+            Assert.Equal("ben@@example.net", list.GetFirstInvalidAdr()._sMailAdress);
+        }
+    }
+}
