@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using HwndWrapper = HwndExtensions.HwndWrapper;
 using System.Net.Http.Headers;
 using System.Security.Cryptography;
 using System.Windows;
@@ -11,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
-using static JaldaVo.MainWindow;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using System.Runtime.CompilerServices;
 using static System.Net.WebRequestMethods;
@@ -64,7 +62,7 @@ namespace JaldaVo
         /// Transfered raise PropertyChanged; changes to the plain auto-properties are not pushed to
         /// a bound display.
         /// </summary>
-        public class ImgesToTransfer : INotifyPropertyChanged
+        public partial class ImgesToTransfer : INotifyPropertyChanged
         {
             BitmapSource _Img;
             Visibility _visible;

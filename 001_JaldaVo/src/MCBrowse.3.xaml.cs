@@ -431,6 +431,7 @@ namespace JaldaVo
 						{
 							// Each accepted drop gets its own new directory under the temp folder.
 							DropDirectory = GetTempDirectory() + "\\" + Guid.NewGuid().ToString();
+							Directory.CreateDirectory(DropDirectory);
 							Task task = LimitedTaskFactory.
 											Factory(CancellationToken.None, 2, TaskCreationOptions.None)
 											.Run(delegate
@@ -455,8 +456,7 @@ namespace JaldaVo
 												// extension check.
 												if (filesToReceive.Length< filesDropped.Length)
 												{
-													filesToReceive = DragDropCore.data.GetFileDropList()
-														.Cast<string>()
+													filesToReceive = filesDropped
 														.Where(q=> DroppableformatsList.Any(w => string.Compare("." + w.Data, Path.GetExtension(q), true) == 0))
 														.ToArray<string>();
 												}
@@ -469,7 +469,7 @@ namespace JaldaVo
 												// Each partition gets its own integrity form, which
 												// checks for duplicates before its allowed files are
 												// added.
-												Parallel.ForEach<string[]>(filesToReceive.Partition(2), po, delegate(string[] files_to_receive)
+												Parallel.ForEach<string[]>(filesToReceive.ToList().ChunkBy(2).Select(q => q.ToArray()), po, delegate(string[] files_to_receive)
 												{
 													int totalFilesToReceive = files_to_receive.Count<string>();
 													MCFilesIntegrityForm mcfilesform = new MCFilesIntegrityForm(files_to_receive, base.Parent as Window, false);
@@ -541,15 +541,19 @@ namespace JaldaVo
 							
 							return;
 						}
+						base.Dispatcher.Invoke(delegate
+						{
 						var v = this.FindMCErrorsForm();
 						if (v != null)
 						{
 							v.SimpleRefresh(null);
 							return;
 						}
+						v = new Form_MCErrors();
 						v.Owner = (base.Parent as Window);
 						v.Title = TranslationManager.Instance.Translate("MC.FilesIntegrityTitle").ToString();
 						v.Show();
+						});
 					});
 				}
 				catch (Exception ex)

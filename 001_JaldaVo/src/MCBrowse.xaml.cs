@@ -217,7 +217,7 @@ namespace JaldaVo
                     Thread.BeginCriticalRegion();
                     using (var ms = new MemoryStream())
                     {
-                        StudioLineCallbacks.CallFuncLong("GetBGRAFullImg", long.Parse("0"));
+                        StudioLineCallbacks.CallFuncInt("GetBGRAFullImg", long.Parse("0"));
                     }
                     Thread.EndCriticalRegion();
                     Thread.EndThreadAffinity();
@@ -578,7 +578,7 @@ namespace JaldaVo
         private void NavigateToSL(object sender, RoutedEventArgs e)
         {
             ImgesToTransfer iDat = (ImgesToTransfer)DG1.SelectedItem;
-            StudioLineCallbacks.CallFuncintParam("SLNavigateToImg", iDat.ID);
+            StudioLineCallbacks.CallFuncintParam("SLNavigateToImg", iDat.ID, null);
         }
 
         private void ShowInMC(object sender, RoutedEventArgs e)
@@ -629,7 +629,7 @@ namespace JaldaVo
 
         private async void InitializeAsync()
         {
-            var env = await SLWebView2Environment.GetWebView2Environment();
+            var env = await SLWebView2Environment.GetWebView2Environment(null);
             WriteLog("Webview created");
             await webView2.EnsureCoreWebView2Async(env);
             WriteLog("Webview is There");
