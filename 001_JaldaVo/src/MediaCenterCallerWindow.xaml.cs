@@ -105,7 +105,7 @@ namespace JaldaVo
 
             string txt = string.Format(TranslationManager.Instance.Translate("mc.Images").ToString(), strImageName);
             _wnd.Caption = txt;
-            _wnd.Style = SLWindow.WindowStyle.eWndModal | SLWindow.WindowStyle.eWndCaption;
+            _wnd.Style = SLWindow.WindowStyle.Normal | SLWindow.WindowStyle.CloseBtn;
 
             _wnd.Width = 400;
             _wnd.Top = pos.Y;
