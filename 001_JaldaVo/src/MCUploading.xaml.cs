@@ -62,7 +62,7 @@ namespace JaldaVo
                 // match ignores case, but the "NewSyncService=" key match does not.
                 var Beta = MainView.VersionIsBeta();
                 var client = new System.Net.WebClient();
-                var cURL = "https://www.vendor-portal.example/mc.ini";
+                var cURL = new Uri(MCSync.ServiceBase, "mc.ini").ToString();
                 var c = new StreamReader(client.OpenRead(cURL)).ReadToEnd();
                 client.Dispose();
                 // Splitting on '\n' keeps a trailing '\r' on CRLF lines, which is why the value is
@@ -98,7 +98,7 @@ namespace JaldaVo
                 return null;
             }
             catch { }
-            return new Uri("https://sync-services.example/EmailService/FileTransfer.svc");
+            return new Uri(MCSync.ServiceBase, "EmailService/FileTransfer.svc");
         }
 
         private static Uri _uriNewTransferService = null;

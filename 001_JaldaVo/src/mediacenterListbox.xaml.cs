@@ -14,6 +14,15 @@ namespace JaldaVo
     public static class MCSync
     {
         private static Uri Adress;
+
+        /// <summary>
+        /// Base address of the media-center services: the "MediaCenterService" setting of the
+        /// application's configuration, or this machine.
+        /// </summary>
+        public static Uri ServiceBase
+        {
+            get { return new Uri(System.Configuration.ConfigurationManager.AppSettings["MediaCenterService"] ?? "http://127.0.0.1:22688/"); }
+        }
         /// <summary>
         /// Only "local" sets an address. Any other value leaves the previous one unchanged.
         /// </summary>

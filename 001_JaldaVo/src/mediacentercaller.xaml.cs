@@ -142,7 +142,7 @@ namespace JaldaVo
                 bool isBeta = MainView.VersionIsBeta();
                 using (var client = new System.Net.WebClient())
                 {
-                    string mcini = "https://config.example/mc.ini";
+                    string mcini = new Uri(MCSync.ServiceBase, "mc.ini").ToString();
                     // The section lookup compares an upper-cased line against the header, so the
                     // header match ignores case, but the "ServiceSync=" key below is matched
                     // case-sensitively.
@@ -186,7 +186,7 @@ namespace JaldaVo
             
             // The fallback is reached when the download throws, when the section is missing, or
             // when the section has no ServiceSync key.
-            return new Uri("https://transfer.example/EmailService/FileTransfer.svc");
+            return new Uri(MCSync.ServiceBase, "EmailService/FileTransfer.svc");
         }
 
         private void WriteLog(string l)
