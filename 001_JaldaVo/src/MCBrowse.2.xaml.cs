@@ -98,6 +98,7 @@ namespace JaldaVo
             public string FileName { get; set; }
             public string FileNameTmb { get; set; }
 
+            [Newtonsoft.Json.JsonIgnore]
             public BitmapSource Img { get { return _Img; } set { SetField("Img", ref _Img, value); } }
             public string CreationDate { get; set; }
             public long FileSize { get; set; }
