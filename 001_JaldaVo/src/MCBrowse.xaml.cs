@@ -217,7 +217,7 @@ namespace JaldaVo
                     Thread.BeginCriticalRegion();
                     using (var ms = new MemoryStream())
                     {
-                        StudioLineCallbacks.CallFuncInt("GetBGRAFullImg", long.Parse("0"));
+                        StudioLineCallbacks.CallFuncLong("GetBGRAFullImg", long.Parse("0"));
                     }
                     Thread.EndCriticalRegion();
                     Thread.EndThreadAffinity();
