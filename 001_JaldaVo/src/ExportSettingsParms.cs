@@ -2,8 +2,6 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 using System.ComponentModel;
-using MTypes = prideTra.Types;
-using MLogging = prideTra.Logging;
 using System.Drawing.Imaging;
 
 namespace JaldaVo
