@@ -171,13 +171,13 @@ namespace JaldaVo {
       public double Thirteen {
         get {
           var twc = new PointsToPixConverter();
-          return twc.PixelsToPoints(13);
+          return twc.PixelsToPoints(13, PointsToPixConverter.LengthDirection.Vertical);
         }
       }
       public double Twentyeight {
         get {
           var twc = new PointsToPixConverter();
-          return twc.PixelsToPoints(28);
+          return twc.PixelsToPoints(28, PointsToPixConverter.LengthDirection.Vertical);
         }
       }
 
