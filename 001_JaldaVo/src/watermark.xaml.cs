@@ -368,6 +368,9 @@ namespace JaldaVo
 
         private LabelsCache Lables = new LabelsCache();
         private LabelsCache NodeElements = new LabelsCache();
+        // The two data providers are resources in watermark.xaml, which get no field, so they are looked up by key.
+        private XmlDataProvider ConfigData => (XmlDataProvider)m_DlgGrid.Resources["ConfigData"];
+        private XmlDataProvider SelectionList => (XmlDataProvider)m_StandardSettings.Resources["SelectionList"];
  
         /// <summary>
         /// The file paths of images removed in this session. They are deleted when the edit is
