@@ -6,7 +6,6 @@ using System.Net.Security;
 using System.Security.Authentication;
 using System.IO;
 using System.Net.Sockets;
-using Unclassified.Util;
 using System.Security;
 
 namespace FtpPublishing
