@@ -28,8 +28,9 @@ chown "$ftps_user" "$ftps_base/root"
 openssl req -x509 -newkey rsa:2048 -nodes -days 1 -subj "/CN=127.0.0.1" \
   -addext "subjectAltName=IP:127.0.0.1" \
   -keyout "$ftps_base/key.pem" -out "$ftps_base/cert.pem" >/dev/null 2>&1
-mkdir -p "$HOME/.config/.mono/new-certs/Trust"
-cp "$ftps_base/cert.pem" "$HOME/.config/.mono/new-certs/Trust/$(openssl x509 -hash -noout -in "$ftps_base/cert.pem").0"
+mono_trust="${HOME:-/root}/.config/.mono/new-certs/Trust"
+mkdir -p "$mono_trust"
+cp "$ftps_base/cert.pem" "$mono_trust/$(openssl x509 -hash -noout -in "$ftps_base/cert.pem").0"
 
 cat > "$ftps_base/vsftpd.conf" <<CONF
 listen=YES
