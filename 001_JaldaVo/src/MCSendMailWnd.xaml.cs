@@ -360,7 +360,7 @@ namespace JaldaVo
             _result.sMailFrom.Trim();
             _result.sMailTo.Trim();
 
-            sTraceLine = "MCSendMailWnd Ok: returned UserFrom: ";
+            string sTraceLine = "MCSendMailWnd Ok: returned UserFrom: ";
             if (!string.IsNullOrEmpty(UserFrom.Text))
             {
                 sTraceLine += UserFrom.Text;
