@@ -317,7 +317,7 @@ namespace JaldaVo
             {
                 _Message = "";
                 UIChildFinder.FindChild<InfoWnd>(Parent, "Info").Identifier = "Indexing";
-                Parent.HintInfoText("", TranslationByMarkupExtension.TranslationManager.Instance.Translate("indexer.needtoreindex").ToString());
+                Parent.HintInfoText("", TranslationByMarkupExtension.TranslationManager.Instance.Translate("indexer.needtoreindex").ToString(), false, "", 0, "");
                 Parent.ShowHint(true);
             }
             if (IndexerProgress != null)
