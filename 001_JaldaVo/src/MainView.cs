@@ -367,7 +367,7 @@ namespace JaldaVo
                 }
 
                 SelectionBoxItem entry3 = new SelectionBoxItem();
-                // FolderStuffGrid is a shared resource that is reused on every call. Its first
+                // FindResource gives a new FolderStuffGrid on every call (not shared). Its first
                 // child is the path text and its second is the count text, so the child order in
                 // XAML must stay as it is.
                 System.Windows.Controls.Grid DetailGrid   = this.FindResource("FolderStuffGrid") as System.Windows.Controls.Grid;
