@@ -87,7 +87,7 @@ internal partial class Module1
 
   internal static unsafe std.TreeNode* CreateTreeSentinel(std.TreeAllocator* _Al)
   {
-    std.TreeNode* head = AllocateTreeNodes(_Al, 1u);
+    std.TreeNode* head = AllocateStringTreeNodes(_Al, 1u);
     *(int*)head = (int)head;
     *(int*)((nint)head + 4) = (int)head;
     *(int*)((nint)head + 8) = (int)head;
@@ -96,7 +96,7 @@ internal partial class Module1
     return head;
   }
 
-  internal static unsafe std.TreeNode* AllocateTreeNodes(std.TreeAllocator* self, uint _Count)
+  internal static unsafe std.TreeNode* AllocateStringTreeNodes(std.TreeAllocator* self, uint _Count)
   {
     if (_Count > 214748364u)
     {
@@ -162,7 +162,7 @@ internal partial class Module1
         EraseTreeNodes(self, _Al, (std.TreeNode*)*(int*)((nint)_Rootnode + 8));
         std.TreeNode* node = _Rootnode;
         _Rootnode = (std.TreeNode*)*(int*)_Rootnode;
-        FreeTreeNode(_Al, node);
+        FreeStringTreeNode(_Al, node);
       }while (*(sbyte*)((nint)_Rootnode + 13) == 0);
     }
   }
@@ -181,7 +181,7 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe void FreeTreeNode(std.TreeAllocator* _Al, std.TreeNode* _Ptr)
+  internal static unsafe void FreeStringTreeNode(std.TreeAllocator* _Al, std.TreeNode* _Ptr)
   {
     ReleaseRefCounted((ATL.RefCounted*)((nint)_Ptr + 16));
     delete((void*)_Ptr, 20u);

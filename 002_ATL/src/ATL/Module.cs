@@ -369,7 +369,7 @@ namespace ATL
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential,Size = 4)]
 [NativeCppClass]
 
-internal struct _bstr_t
+internal partial struct _bstr_t
 {
     [SpecialName]
 
