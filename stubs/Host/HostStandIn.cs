@@ -30,7 +30,7 @@ internal static partial class Module1
         {
             PerformedActions.Add(new KeyValuePair<string, string>(strAction, strParam));
         }
-        TraceLog.Log($"PerformAction {strAction} ({strParam})", null);
+        TraceLog.Log($"PerformAction {strAction} ({strParam})");
     }
 
     internal static unsafe void PerformCommand(SLActionPerformCommandM* b, SLCommandArgs args)
