@@ -924,8 +924,8 @@ namespace JaldaVo
 							if (ShowWorkingThread.RunFuncInThread(new ShowWorkingThreadArgs(PreSearchExact, loargs, title, null, true, 8000)))
 							{
 								Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
-								// The worker has replaced m_sParam with the search words found by
-								// the pre-search.
+								// The worker has replaced m_sParam with the IDs of the images the
+								// pre-search found, separated by ';'.
 								string st = (loargs as SLGetInfo).m_sParam;
 								actH.Perform("EnhancedSearchDialog", st);
 								Enhance.Visibility = System.Windows.Visibility.Visible;
@@ -961,7 +961,7 @@ namespace JaldaVo
 				SLGetInfo loargs = args as SLGetInfo;
 				string DoIt = loargs.m_sParam;
 				string sDir = loargs.m_object as string;
-				string strSearchWords = (loargs.m_object2 as Indexer).PreSearchExact(DoIt, sDir);
+				string strSearchWords = (loargs.m_object2 as Indexer).PreSearchExact(DoIt, sDir, "", "", ";");
 				loargs.m_sParam = strSearchWords;
 			}
 			catch (System.Threading.ThreadAbortException) { }
