@@ -121,6 +121,7 @@ namespace ZoomPanAndCrop
             _help.Content = TranslationManager.Instance.Translate("Common.OnlineHelp");
             _close.Content = TranslationManager.Instance.Translate("Common.Close");
             SetWindowMode(_windowMode);
+            Refresh();
         }
 
         /// <summary>
