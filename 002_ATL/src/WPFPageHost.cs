@@ -56,6 +56,7 @@ internal static class WPFPageHost
 
         HwndSourceParameters parameters = new HwndSourceParameters("WPFPageHost", nWidth, nHeight);
         parameters.ParentWindow = (IntPtr)hWndParent;
+        parameters.SetPosition(0, 0);
         parameters.WindowStyle = 0x50000000; // WS_CHILD | WS_VISIBLE
         s_Source = new HwndSource(parameters);
         s_Source.AddHook(Module1.ChildHwndSourceHook);
