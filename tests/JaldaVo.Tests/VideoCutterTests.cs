@@ -70,13 +70,15 @@ namespace JaldaVo.Tests
             {
                 try { engine.CustomCommand("-re -f lavfi -i testsrc=duration=60:size=160x120:rate=10 -vcodec libx264 -pix_fmt yuv420p \"" + outp + "\""); }
                 catch (Exception) { }
-            });
+            }) { IsBackground = true };
             worker.Start();
             Assert.True(running.Wait(20000));
 
-            engine.KillMyProcess();
+            // KillMyProcess waits for the process to end, so it must come back before the minute is up.
+            var kill = new Thread(engine.KillMyProcess) { IsBackground = true };
+            kill.Start();
 
-            Assert.True(worker.Join(5000), "the conversion still runs");
+            Assert.True(kill.Join(10000) && worker.Join(10000), "the conversion still runs");
         }
     }
 }
