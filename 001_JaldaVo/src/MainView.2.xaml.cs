@@ -21,7 +21,6 @@ using Microsoft.Web.WebView2.Wpf;
 using System.Net.Http;
 using static System.Net.Mime.MediaTypeNames;
 using System.ServiceModel.Configuration;
-using static TreeViewLib.TreeScumVM;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Dynamic;
@@ -433,6 +432,11 @@ namespace JaldaVo
                 MediaCenterSync.ConnectionStringImgVars = value;
             }
         }
+
+        /// <summary>
+        /// Set by the host (SetImgVarsAutoIncrement in the bridge).
+        /// </summary>
+        public bool ImgVarsAutoIncrement { get; set; }
 
         public String SearchString
         {

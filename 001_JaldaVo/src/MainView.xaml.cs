@@ -596,6 +596,5 @@ public partial class MainView : UserControl, IComponentConnector {
 		}
 	}
 
-	static FieldInfo _menuDropAlignmentField;
 }
 }
