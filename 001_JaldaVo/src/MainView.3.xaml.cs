@@ -961,7 +961,7 @@ namespace JaldaVo
 				SLGetInfo loargs = args as SLGetInfo;
 				string DoIt = loargs.m_sParam;
 				string sDir = loargs.m_object as string;
-				string strSearchWords = (loargs.m_object2 as Indexer).PreSearchExact(DoIt, sDir, "", "");
+				string strSearchWords = (loargs.m_object2 as Indexer).PreSearchExact(DoIt, sDir, "", "", ";");
 				loargs.m_sParam = strSearchWords;
 			}
 			catch (System.Threading.ThreadAbortException) { }
