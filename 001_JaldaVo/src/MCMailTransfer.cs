@@ -56,7 +56,7 @@ namespace JaldaVo
                var bIsBeta = MainView.VersionIsBeta();
                 using (var wc = new WebClient())
                 {
-                    var sURL = "https://www.config-host.example/mc.ini";
+                    var sURL = new Uri(MCSync.ServiceBase, "mc.ini").ToString();
 
                     var sIni = wc.DownloadString(sURL);
                     var sItems = sIni.Split(new char[] { '\n' });
@@ -90,7 +90,7 @@ namespace JaldaVo
             }
             catch { }
             // A download error, a parse error or a missing key all lead to this address.
-            return new Uri("https://transfer-service.example/OneService/FileTransfer.svc");
+            return new Uri(MCSync.ServiceBase, "OneService/FileTransfer.svc");
         }
 
         public void Dispose()
