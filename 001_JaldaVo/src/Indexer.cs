@@ -854,7 +854,7 @@ namespace JaldaVo
                                                     {
                                                         Document doc = new Document
                                                         {
-                                                            new StringField("id", jj.Id.ToString(), Field.Store.NO)
+                                                            new StringField("id", jj.Id.ToString(), Field.Store.YES)
                                                         };
                                                         writer.AddDocument(doc);
                                                     }
@@ -1027,11 +1027,11 @@ namespace JaldaVo
                                                             int iSystem = fType.System;
                                                             int iDirID = fType.DirID;
                                                             Document docAlt = new Document{
-                                                                new StringField("id", iLastId.ToString(), Field.Store.NO),
+                                                                new StringField("id", iLastId.ToString(), Field.Store.YES),
                                                                 new StringField("DirID", iDirID.ToString(), Field.Store.NO),
                                                                 new TextField("Cont", sContent, Field.Store.NO),
                                                                 new StringField("Directory", iID, Field.Store.NO),
-                                                                new Int64Field("Sys", iSystem, Field.Store.NO)
+                                                                new Int64Field("Sys", iSystem, Field.Store.YES)
                                                             };
                                                             // Each VarID with a value gets both fldN and fsdN,
                                                             // indexed the same way. The slots are cleared as
@@ -1042,7 +1042,7 @@ namespace JaldaVo
                                                                 string valu = allVals[i];
                                                                 if (!String.IsNullOrEmpty(valu))
                                                                 {
-                                                                    docAlt.Add(new TextField("fld" + i, valu, Field.Store.NO));
+                                                                    docAlt.Add(new TextField("fld" + i, valu, Field.Store.YES));
                                                                     docAlt.Add(new TextField("fsd" + i, valu, Field.Store.NO));
                                                                 }
                                                                 allVals[i] = null;
