@@ -1687,7 +1687,7 @@ namespace JaldaVo
 
                 /*
                  * every phrase must match in at least one of the fields (fldx for all ids, or Cont if ids is null),
-                 * and the directory must match as well
+                 * and the directory must match as well when one is given
                  */
                 var mainQuery = new BooleanQuery();
 
@@ -1715,7 +1715,8 @@ namespace JaldaVo
                 }
                 // The Directory value is indexed with '_' in place of spaces. The trailing '*'
                 // makes this a prefix match that includes subfolders.
-                mainQuery.Add(new WildcardQuery(new Term("Directory", dir.Replace(' ', '_') + "*")), Occur.MUST);
+                if (!string.IsNullOrEmpty(dir))
+                    mainQuery.Add(new WildcardQuery(new Term("Directory", dir.Replace(' ', '_') + "*")), Occur.MUST);
                 TopDocs docs = searcher.Search(mainQuery, 1200000);
                 int allCnt = docs.TotalHits;
                 Trace2Log(string.Format("Lucene: Found {0} items for query: {1}", docs.TotalHits, phrases));
@@ -2431,7 +2432,9 @@ namespace JaldaVo
                                 subAND += "\"" + escaped(kw, new char[] { '-', '+', '(', ')', '{', '}', '[', ']', '^', '"', ':', '\\', }) + "\"";
                             }
                         }
-                        string strQ = subAND + String.Format(" AND Directory:{0}*", dir.Replace(" ", "_"));
+                        string strQ = subAND;
+                        if (!string.IsNullOrEmpty(dir))
+                            strQ += String.Format(" AND Directory:{0}*", dir.Replace(" ", "_"));
                         ret = Searcher(strQ, strResultDBFilePath, strResultTableName, strResultAsImageListSep, vars, exactMatches);
                     }
                     else
