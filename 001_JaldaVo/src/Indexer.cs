@@ -2610,13 +2610,26 @@ namespace JaldaVo
 
 
         /// <summary>
-        /// Returns an empty list.
+        /// Returns up to 10 indexed terms of Cont, from the open reader, that begin with the typed
+        /// text lower-cased as the analyzer stores them.
         /// </summary>
         /// <param name="Text"></param>
         /// <returns></returns>
         public System.Collections.Generic.List<string> GetAutoCompList(string Text)
         {
-            return new System.Collections.Generic.List<string>();
+            var list = new System.Collections.Generic.List<string>();
+            CheckLuceneReader();
+            lock (_indexReaderLock)
+            {
+                Terms terms = _Reader == null ? null : MultiFields.GetTerms(_Reader, "Cont");
+                if (terms != null)
+                {
+                    TermsEnum te = new PrefixTermsEnum(terms.GetEnumerator(), new BytesRef(Text.ToLower()));
+                    while (list.Count < 10 && te.MoveNext())
+                        list.Add(te.Term.Utf8ToString());
+                }
+            }
+            return list;
         }
 
         /// <summary>
