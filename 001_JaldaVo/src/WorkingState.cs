@@ -11,9 +11,9 @@ namespace JaldaVo
     {
         private static object _IsWorking = null;
         /// <summary>
-        /// Starts non-signalled, so Wait blocks until Set is called.
+        /// Starts signalled, so Wait returns at once until Reset is called.
         /// </summary>
-        private static ManualResetEvent evtBusy = new ManualResetEvent(false);
+        private static ManualResetEvent evtBusy = new ManualResetEvent(true);
 
         /// <summary>
         /// Created on first read, then the same object is returned.
