@@ -854,7 +854,7 @@ namespace JaldaVo
                                                     {
                                                         Document doc = new Document
                                                         {
-                                                            new StringField("id", jj.Id.ToString(), Field.Store.NO)
+                                                            new StringField("id", jj.Id.ToString(), Field.Store.YES)
                                                         };
                                                         writer.AddDocument(doc);
                                                     }
@@ -1027,11 +1027,11 @@ namespace JaldaVo
                                                             int iSystem = fType.System;
                                                             int iDirID = fType.DirID;
                                                             Document docAlt = new Document{
-                                                                new StringField("id", iLastId.ToString(), Field.Store.NO),
+                                                                new StringField("id", iLastId.ToString(), Field.Store.YES),
                                                                 new StringField("DirID", iDirID.ToString(), Field.Store.NO),
                                                                 new TextField("Cont", sContent, Field.Store.NO),
                                                                 new StringField("Directory", iID, Field.Store.NO),
-                                                                new Int64Field("Sys", iSystem, Field.Store.NO)
+                                                                new Int64Field("Sys", iSystem, Field.Store.YES)
                                                             };
                                                             // Each VarID with a value gets both fldN and fsdN,
                                                             // indexed the same way. The slots are cleared as
@@ -1042,7 +1042,7 @@ namespace JaldaVo
                                                                 string valu = allVals[i];
                                                                 if (!String.IsNullOrEmpty(valu))
                                                                 {
-                                                                    docAlt.Add(new TextField("fld" + i, valu, Field.Store.NO));
+                                                                    docAlt.Add(new TextField("fld" + i, valu, Field.Store.YES));
                                                                     docAlt.Add(new TextField("fsd" + i, valu, Field.Store.NO));
                                                                 }
                                                                 allVals[i] = null;
@@ -1687,7 +1687,7 @@ namespace JaldaVo
 
                 /*
                  * every phrase must match in at least one of the fields (fldx for all ids, or Cont if ids is null),
-                 * and the directory must match as well
+                 * and the directory must match as well when one is given
                  */
                 var mainQuery = new BooleanQuery();
 
@@ -1715,7 +1715,8 @@ namespace JaldaVo
                 }
                 // The Directory value is indexed with '_' in place of spaces. The trailing '*'
                 // makes this a prefix match that includes subfolders.
-                mainQuery.Add(new WildcardQuery(new Term("Directory", dir.Replace(' ', '_') + "*")), Occur.MUST);
+                if (!string.IsNullOrEmpty(dir))
+                    mainQuery.Add(new WildcardQuery(new Term("Directory", dir.Replace(' ', '_') + "*")), Occur.MUST);
                 TopDocs docs = searcher.Search(mainQuery, 1200000);
                 int allCnt = docs.TotalHits;
                 Trace2Log(string.Format("Lucene: Found {0} items for query: {1}", docs.TotalHits, phrases));
@@ -2431,7 +2432,9 @@ namespace JaldaVo
                                 subAND += "\"" + escaped(kw, new char[] { '-', '+', '(', ')', '{', '}', '[', ']', '^', '"', ':', '\\', }) + "\"";
                             }
                         }
-                        string strQ = subAND + String.Format(" AND Directory:{0}*", dir.Replace(" ", "_"));
+                        string strQ = subAND;
+                        if (!string.IsNullOrEmpty(dir))
+                            strQ += String.Format(" AND Directory:{0}*", dir.Replace(" ", "_"));
                         ret = Searcher(strQ, strResultDBFilePath, strResultTableName, strResultAsImageListSep, vars, exactMatches);
                     }
                     else
@@ -2607,13 +2610,26 @@ namespace JaldaVo
 
 
         /// <summary>
-        /// Returns an empty list.
+        /// Returns up to 10 indexed terms of Cont, from the open reader, that begin with the typed
+        /// text lower-cased as the analyzer stores them.
         /// </summary>
         /// <param name="Text"></param>
         /// <returns></returns>
         public System.Collections.Generic.List<string> GetAutoCompList(string Text)
         {
-            return new System.Collections.Generic.List<string>();
+            var list = new System.Collections.Generic.List<string>();
+            CheckLuceneReader();
+            lock (_indexReaderLock)
+            {
+                Terms terms = _Reader == null ? null : MultiFields.GetTerms(_Reader, "Cont");
+                if (terms != null)
+                {
+                    TermsEnum te = new PrefixTermsEnum(terms.GetEnumerator(), new BytesRef(Text.ToLower()));
+                    while (list.Count < 10 && te.MoveNext())
+                        list.Add(te.Term.Utf8ToString());
+                }
+            }
+            return list;
         }
 
         /// <summary>
