@@ -186,9 +186,9 @@ namespace JaldaVo
                 if(!System.IO.Directory.Exists(sDir))
                     return ;
 
-                // The mask "*12345.*" catches every prefix and extension cached for this id,
-                // including the ".xml" settings.
-                string sMask = string.Format("*{0}.*", nImageID);
+                // The mask "?12345.*" catches the one-letter prefixes and every extension cached
+                // for this id, including the ".xml" settings, and not the caches of other ids.
+                string sMask = string.Format("?{0}.*", nImageID);
                 string[] filePaths = System.IO.Directory.GetFiles(sDir, sMask);
 
                 foreach (string filePath in filePaths)
