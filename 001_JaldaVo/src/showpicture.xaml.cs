@@ -1556,17 +1556,20 @@ namespace JaldaVo
 
 		private void ZoomSlider_MouseMove(object sender, MouseEventArgs e)
 		{
-			
+			if (e.LeftButton == MouseButtonState.Pressed)
+				zoomAndPanControl.ZoomTo(ZoomSlider.Value / 100d, UpdateView);
 		}
 
 		private void ZoomSlider_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
-			
+			zoomAndPanControl.ZoomTo(ZoomSlider.Value / 100d, UpdateView);
 		}
 
 		private void OnPercentZoomKeyup(object sender, KeyEventArgs e)
 		{
-			
+			double dPercent;
+			if (e.Key == Key.Enter && double.TryParse(PercentZoom.Text.TrimEnd('%'), out dPercent) && dPercent > 0)
+				zoomAndPanControl.ZoomTo(dPercent / 100d, UpdateView);
 		}
 		private void ScaleToView(object sender, System.Windows.RoutedEventArgs e)
 		{
