@@ -482,6 +482,7 @@ namespace JaldaVo
                         var last = items.LastOrDefault();
                         if (last != null)
                             await CallUploadFinished(last.MCDir, token);
+                        cancellationTokenSource.Cancel();
                         Info("", items.Count, items.Count, true);
                         break;
                     }

@@ -759,7 +759,7 @@ namespace JaldaVo
         {
             // Items whose Tag is not one of the four known values leave the current filter
             // unchanged. Visibility is still re-applied to every item.
-            if ((ShowWhat.SelectedItem as FrameworkElement)?.Tag is string tag)
+            if (Dispatcher.Invoke(() => (ShowWhat.SelectedItem as FrameworkElement)?.Tag) is string tag)
                 switch (tag)
                 {
                     case "All":
