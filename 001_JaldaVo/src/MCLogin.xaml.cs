@@ -24,8 +24,9 @@ namespace JaldaVo
         }
 
         /// <summary>
-        /// Signs in through SLSync and keeps the token for this user. Without a token the kept
-        /// one is dropped and false is returned. owner is the asking window, or null.
+        /// Signs in through SLSync and keeps the token for this user. Without a token that
+        /// SLSync.IsValidToken accepts, the kept one is dropped and false is returned. owner is
+        /// the asking window, or null.
         /// </summary>
         public static bool CheckAndSaveLogin(string sUser, string sPwd, Window owner)
         {
@@ -37,7 +38,7 @@ namespace JaldaVo
             }
 
             MCLogHelper helper = new MCLogHelper();
-            if (string.IsNullOrEmpty(sToken))
+            if (string.IsNullOrEmpty(sToken) || !Task.Run(() => SLSync.IsValidToken(sToken)).Result)
             {
                 helper.LogoutMCUser();
                 return false;
