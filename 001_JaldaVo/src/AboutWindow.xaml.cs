@@ -1,3 +1,4 @@
+using BjSTools.Media.FFmpeg;
 using JaldaVo.Resources;
 using System;
 using System.IO;

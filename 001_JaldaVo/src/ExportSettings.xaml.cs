@@ -1,3 +1,4 @@
+using Microsoft.Expression.Media.Effects;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;

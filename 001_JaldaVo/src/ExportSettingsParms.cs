@@ -1,7 +1,9 @@
 using System;
 using System.Windows.Controls;
+using Xceed.Wpf.Toolkit;
 using System.Windows;
 using System.ComponentModel;
+using MediaToolkit.Model;
 using System.Drawing.Imaging;
 
 namespace JaldaVo

@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Xceed.Wpf.Toolkit;
 using Point = System.Windows.Point;
 using Rectangle = System.Drawing.Rectangle;
 using MessageBoxButton = System.Windows.MessageBoxButton;

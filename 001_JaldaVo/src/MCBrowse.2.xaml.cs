@@ -16,7 +16,9 @@ using static System.Net.WebRequestMethods;
 using System.ServiceModel.Syndication;
 using Lucene.Net;
 using System.Windows.Threading;
+using BjSTools.Media.FFmpeg;
 using System.Net.Http;
+using MahApps.Metro.Controls;
 using System.Windows.Markup;
 
 

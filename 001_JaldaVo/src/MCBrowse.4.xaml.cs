@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using JaldaVo.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,4 @@
+using HwndExtensions;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Win32;
 using Newtonsoft.Json;

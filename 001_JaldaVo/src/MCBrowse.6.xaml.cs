@@ -1,5 +1,11 @@
+using HWND;
+using MediaToolkit;
+using MediaToolkit.Model;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json.Linq;
+using SDKBot;
+using JaldaVo.ViewModel;
+using JaldaVo.Models;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

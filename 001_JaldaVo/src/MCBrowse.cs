@@ -1,3 +1,4 @@
+using BjSTools;
 using Lucene.Net.Documents;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Win32;

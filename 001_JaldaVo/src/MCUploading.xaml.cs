@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using ADODB;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.IO;

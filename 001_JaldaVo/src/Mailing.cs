@@ -1,6 +1,7 @@
 using System;
 using System.Data.OleDb;
 using System.Runtime.InteropServices;
+using Microsoft.Office;
 using Microsoft.Office.Interop.Outlook;
 
 namespace JaldaVo

@@ -1,5 +1,6 @@
 using System.Xml.Serialization;
 using System.Windows;
+using RawSettingsCtrl;
 
 
 namespace JaldaVo

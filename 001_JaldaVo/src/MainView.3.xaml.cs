@@ -1,3 +1,4 @@
+using BjSTools;
 using System;
 using System.Linq;
 using System.Text;

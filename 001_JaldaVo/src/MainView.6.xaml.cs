@@ -1,3 +1,4 @@
+using BjSTools.Media.FFmpeg;
 using Microsoft.Win32;
 using JaldaVo.Win32;
 using System;

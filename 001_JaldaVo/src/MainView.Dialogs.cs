@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using Microsoft.Win32;
 using System.Windows.Media;
 using System.Windows.Input;
+using TranslationByMarkupExtension;
 
 namespace JaldaVo
 {

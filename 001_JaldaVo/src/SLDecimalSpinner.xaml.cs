@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
+using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Core.Input;
 
 namespace JaldaVo

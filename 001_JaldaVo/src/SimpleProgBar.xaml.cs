@@ -1,3 +1,4 @@
+using MahApps.Metro.Controls;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows;

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.ComponentModel;
 using System.Windows.Threading;
 using System.Diagnostics.Eventing.Reader;
+using Xceed.Wpf.Toolkit;
 using Newtonsoft.Json;
 using System.IO.Compression;
 using Brushes = System.Windows.Media.Brushes;

@@ -8,6 +8,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using DesignInControl;
+using BjSTools.Media.FFmpeg;
 using MediaToolkit;
 using System.Xml;
 using System.Threading;

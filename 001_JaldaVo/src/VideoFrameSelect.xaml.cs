@@ -8,6 +8,8 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using BjSTools;
+using BjSTools.Media.FFmpeg;
 using MediaToolkit.Model;
 using MediaToolkit.Options;
 using UserControl = System.Windows.Controls.UserControl;

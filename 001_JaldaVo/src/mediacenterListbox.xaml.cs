@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
+using MahApps.Metro.Controls;
 using System.Net.Http;
 using System.ServiceModel;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
+using MahApps.Metro.Controls;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;

@@ -17,6 +17,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Xml;
+using ZoomAndPan;
 using MahApps.Metro.Controls;
 using System.Globalization;
 using System.Windows.Xps.Packaging;

@@ -6,6 +6,7 @@ using System.Net.Security;
 using System.Security.Authentication;
 using System.IO;
 using System.Net.Sockets;
+using Unclassified.Util;
 using System.Security;
 
 namespace FtpPublishing
