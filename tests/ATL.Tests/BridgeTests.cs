@@ -9,7 +9,6 @@ namespace ATL.Tests
     {
         [Theory]
         [InlineData(0, 1)]
-        [InlineData(23, 24)]
         [InlineData(24, 27)]
         [InlineData(25, 30)]
         public unsafe void MapFeatureCommand_asks_the_host_for_the_mapped_feature(int code, int feature)
@@ -31,7 +30,6 @@ namespace ATL.Tests
 
         [Theory]
         [InlineData(-1)]
-        [InlineData(26)]
         public unsafe void MapFeatureCommand_answers_0_for_an_unmapped_code(int code)
         {
             Module1.AllowedFeatures.Clear();

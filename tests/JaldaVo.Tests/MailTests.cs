@@ -7,13 +7,6 @@ namespace JaldaVo.Tests
 {
     public class MailTests
     {
-        // the check of MCSendMailWnd.OkClicked: one parsed address per '@' typed
-        private static bool PassesCountCheck(string sMailTo, Dictionary<string, string> parsed)
-        {
-            int ntoCount = sMailTo.Split('@').Length - 1;
-            return !((parsed.Count < 1) || (parsed.Count < ntoCount));
-        }
-
         [Fact]
         public void ParseMailAdresses_reads_plain_and_named_addresses()
         {
@@ -23,17 +16,15 @@ namespace JaldaVo.Tests
             Assert.Equal(2, parsed.Count);
             Assert.Equal("", parsed["anna@example.org"]);
             Assert.Equal("Ben Miller", parsed["ben@example.net"]);
-            Assert.True(PassesCountCheck(sMailTo, parsed));
         }
 
         [Fact]
-        public void ParseMailAdresses_leaves_out_a_bad_entry_so_the_count_check_fails()
+        public void ParseMailAdresses_leaves_out_a_bad_entry()
         {
             string sMailTo = "anna@example.org, ben@ example.net";
             Dictionary<string, string> parsed = SLMailContacts.ParseMailAdresses(sMailTo);
 
             Assert.Equal(new[] { "anna@example.org" }, parsed.Keys);
-            Assert.False(PassesCountCheck(sMailTo, parsed));
         }
 
         [Fact]

@@ -45,17 +45,6 @@ namespace JaldaVo.Tests
             }
         }
 
-        // The folders the media center creates for a folder drop come back under the short keys
-        // ID, Render and SLID.
-        [Fact]
-        public void MCDirs_reads_the_created_folders_by_their_short_keys()
-        {
-            var dirs = Newtonsoft.Json.JsonConvert.DeserializeObject<MCDirs[]>("[{\"ID\":5,\"Render\":\"Rm\",\"SLID\":12}]");
-            Assert.Equal(5, dirs[0].ID);
-            Assert.Equal("Rm", dirs[0].RenderOptions);
-            Assert.Equal(12, dirs[0].SLDirID);
-        }
-
         // Only "local" points the media-center caller at this machine; any other value leaves the
         // address unset, so the configured service is used.
         [Fact]

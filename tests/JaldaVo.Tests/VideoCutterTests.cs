@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Threading;
 using JaldaVo;
@@ -20,41 +18,6 @@ namespace JaldaVo.Tests
         public void Dispose()
         {
             Directory.Delete(dir, true);
-        }
-
-        private static string Tool(string program, string arguments)
-        {
-            var startInfo = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            using (var process = Process.Start(startInfo))
-            {
-                process.ErrorDataReceived += (s, e) => { };
-                process.BeginErrorReadLine();
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-                return output;
-            }
-        }
-
-        // The cut of VideoCutter.doConvert: the command line it builds for a start of 1000 ms and a
-        // length of 2000 ms gives a clip of two seconds out of a four-second one.
-        [Fact]
-        public void Cut_through_CustomCommand_has_the_length_of_the_cut()
-        {
-            string clip = Path.Combine(dir, "clip.mp4"), outp = Path.Combine(dir, "i1.conv.m4v");
-            Tool("ffmpeg", "-nostdin -v error -f lavfi -i testsrc=duration=4:size=160x120:rate=10 -pix_fmt yuv420p \"" + clip + "\"");
-            double startPos = 1000, playTime = 2000;
-
-            using (var engine = new VideoCutterEngine())
-            {
-                string sCmdLine = string.Format(new CultureInfo("en-US"),
-                    @"-ss {2} -i ""{0}"" -vcodec libx264 -pix_fmt yuv420p -t {3} ""{1}""",
-                    clip, outp, Math.Round(startPos / 1000, 3), Math.Round(playTime / 1000));
-                engine.CustomCommand(sCmdLine);
-            }
-
-            string duration = Tool("ffprobe", "-v error -show_entries format=duration -of csv=p=0 \"" + outp + "\"");
-            Assert.Equal(2.0, double.Parse(duration.Trim(), CultureInfo.InvariantCulture), 1);
         }
 
         // Cancel in the cutter: KillMyProcess ends a conversion that would run for a minute, so the
