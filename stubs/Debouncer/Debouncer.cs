@@ -1,16 +1,13 @@
-// Stands in for the Debouncer helper: holds a timer of the given priority on the creating
-// thread's dispatcher (JaldaVo only creates it).
+// Stands in for the Debouncer helper: its constructor taking a dispatcher priority (JaldaVo only
+// creates it).
 using System.Windows.Threading;
 
 namespace ValneNo
 {
     public class Debouncer
     {
-        private readonly DispatcherTimer _timer;
-
         public Debouncer(DispatcherPriority priority)
         {
-            _timer = new DispatcherTimer(priority);
         }
     }
 }

@@ -1,7 +1,5 @@
 // Stands in for Microsoft.Office.Interop.Access.Dao: the Access database engine is not on this
 // machine, so these only let the calling code run; nothing is read or written.
-using System.Collections.Generic;
-
 namespace Microsoft.Office.Interop.Access.Dao
 {
     public class DBEngine
@@ -43,18 +41,9 @@ namespace Microsoft.Office.Interop.Access.Dao
 
     public class Fields
     {
-        private readonly Dictionary<object, Field> _fields = new Dictionary<object, Field>();
-
-        /// <summary>The field of that name or position, made on first use.</summary>
         public Field this[object Item]
         {
-            get
-            {
-                Field field;
-                if (!_fields.TryGetValue(Item, out field))
-                    _fields[Item] = field = new Field();
-                return field;
-            }
+            get { return new Field(); }
         }
     }
 

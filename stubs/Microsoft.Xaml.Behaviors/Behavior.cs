@@ -1,5 +1,5 @@
-// Stands in for Microsoft.Xaml.Behaviors' Behavior<T>: Attach sets AssociatedObject and calls
-// OnAttached; Detach calls OnDetaching and clears it.
+// Stands in for Microsoft.Xaml.Behaviors' Behavior<T>: the AssociatedObject and OnAttached that
+// JaldaVo's behaviors use.
 using System.Windows;
 
 namespace Microsoft.Xaml.Behaviors
@@ -8,23 +8,7 @@ namespace Microsoft.Xaml.Behaviors
     {
         protected T AssociatedObject { get; private set; }
 
-        public void Attach(DependencyObject dependencyObject)
-        {
-            AssociatedObject = (T)dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
-
         protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
         {
         }
     }

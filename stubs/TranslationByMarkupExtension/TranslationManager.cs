@@ -1,6 +1,5 @@
 // Stands in for TranslationByMarkupExtension.TranslationManager and its provider interface:
 // the members JaldaVo calls, looking texts up through the installed provider.
-using System;
 using System.Globalization;
 using System.Threading;
 
@@ -28,8 +27,6 @@ namespace TranslationByMarkupExtension
             }
         }
 
-        public event EventHandler LanguageChanged;
-
         public ITranslationProvider TranslationProvider { get; set; }
 
         public CultureInfo CurrentLanguage
@@ -37,11 +34,7 @@ namespace TranslationByMarkupExtension
             get { return Thread.CurrentThread.CurrentUICulture; }
             set
             {
-                if (value != Thread.CurrentThread.CurrentUICulture)
-                {
-                    Thread.CurrentThread.CurrentUICulture = value;
-                    LanguageChanged?.Invoke(this, EventArgs.Empty);
-                }
+                Thread.CurrentThread.CurrentUICulture = value;
             }
         }
 
