@@ -1,3 +1,5 @@
+// Stands in for ZoomPanAndCrop's CropDialog, the outside crop control MainView holds (CropDlg) and
+// CropContainerWnd shows undocked: the image, and a crop frame drawn by dragging.
 using System;
 using System.Globalization;
 using System.IO;

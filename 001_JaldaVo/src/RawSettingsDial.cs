@@ -1,3 +1,5 @@
+// Stands in for RawSettingsCtrl's RawSettingsDial, the outside RAW settings control MainView holds
+// (rawDlg).
 using System;
 using System.Collections.Generic;
 using System.Linq;
