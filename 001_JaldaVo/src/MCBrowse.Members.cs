@@ -165,7 +165,7 @@ namespace JaldaVo
 
         private string GetTempDirectory()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "StudioLine.MC");
+            string dir = Path.Combine(Path.GetTempPath(), "JaldaVo.MC");
             Directory.CreateDirectory(Path.Combine(dir, "MCTransfer"));
             return dir;
         }

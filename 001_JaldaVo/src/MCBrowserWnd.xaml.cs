@@ -23,7 +23,7 @@ namespace JaldaVo
 
         /// <summary>
         /// True when the window may close: no transfer is running, or the user stops it (when
-        /// StudioLine itself closes, it is stopped without asking).
+        /// the host program itself closes, it is stopped without asking).
         /// </summary>
         public bool Check4Closing()
         {

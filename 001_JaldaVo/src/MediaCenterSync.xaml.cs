@@ -155,7 +155,7 @@ namespace JaldaVo
             SyncInfo.Text = SyncPanel.Children.Count > 0 ? "" : TranslationManager.Instance.Translate("mc_NoSyncFiles").ToString();
         }
 
-        /// <summary>The StudioLine id of the image with this GUID, or -1.</summary>
+        /// <summary>The image archive id of the image with this GUID, or -1.</summary>
         private static long GetImageId(string guid)
         {
             try
