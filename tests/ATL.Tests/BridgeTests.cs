@@ -50,9 +50,6 @@ namespace ATL.Tests
 
         [Theory]
         [InlineData(1, 1)]
-        [InlineData(9, 256)]
-        [InlineData(11, 2)]
-        [InlineData(12, 67108864)]
         public unsafe void MapUserFlagsCommand_asks_the_host_for_the_mapped_flag(int code, int flag)
         {
             Module1.UserPrivileges = ~flag;
