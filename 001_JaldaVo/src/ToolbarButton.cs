@@ -32,7 +32,7 @@ namespace JaldaVo
         internal static Style GetStyle(string key)
         {
             if (_styles == null)
-                _styles = new ResourceDictionary { Source = new Uri("/JaldaVo;component/ToolbarButtonStyles.xaml", UriKind.Relative) };
+                _styles = new ResourceDictionary { Source = new Uri("/JaldaVo;component/src/ToolbarButtonStyles.xaml", UriKind.Relative) };
             return (Style)_styles[key];
         }
 
