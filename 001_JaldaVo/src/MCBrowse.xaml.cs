@@ -248,7 +248,7 @@ namespace JaldaVo
             IntPtr ptr = Marshal.StringToBSTR(FileNam);
             IntPtr res = StudioLineCallbacks.CallFuncP("DownloadToSL", ptr);
             Marshal.FreeBSTR(ptr);
-            return Marshal.PtrToStringAnsi(res);
+            return Marshal.PtrToStringUni(res);
         }
 
         /// <summary>
