@@ -127,6 +127,16 @@ internal partial class Module1
         Marshal.FreeHGlobal((IntPtr) (void*) pDst);
     }
 
+    /// <summary>
+    /// Hands a text back into the host's string the same way FillSearchString does.
+    /// </summary>
+    internal static unsafe void FillHostString(RefCounted* strValue, string sValue)
+    {
+        sbyte* pDst = (sbyte*) (void*) (nint) Marshal.StringToHGlobalAnsi(sValue);
+        Module1.ddg(strValue, pDst);
+        Marshal.FreeHGlobal((IntPtr) (void*) pDst);
+    }
+
     internal static void ClearSearchString()
     {
         WPFPageHost.hostedPage.mc.ClearSearchString();
@@ -1026,5 +1036,181 @@ internal partial class Module1
 
     internal static unsafe void NoOpTransferRelease(MCTransfer* transfer)
     {
+    }
+
+    internal static unsafe void BindElementCommand(sbyte* Element, sbyte* CommandText)
+    {
+        WPFPageHost.hostedPage.mc.SetElementCommand(new string(Element), new string(CommandText));
+    }
+
+    internal static unsafe void RegisterHostCallback(sbyte* funcName, void* func, void* obj, void* arg)
+    {
+        WPFPageHost.hostedPage.mc.AddSLCallback(new string(funcName), (IntPtr) func, (IntPtr) obj, (IntPtr) arg);
+    }
+
+    internal static unsafe void SetCropImage(void* hBitmap)
+    {
+        WPFPageHost.hostedPage.mc.CropImage = (System.Drawing.Bitmap) System.Drawing.Image.FromHbitmap((IntPtr) hBitmap);
+    }
+
+    internal static unsafe void SetRawDialogInfo(int ImageID, sbyte* FileName, sbyte* Settings)
+    {
+        WPFPageHost.hostedPage.mc.SetRawDialogInfo((long) ImageID, new string(FileName), new string(Settings));
+    }
+
+    /// <summary>
+    /// Returns the id of the folder made, or -1 when none was made.
+    /// </summary>
+    internal static int ShowNewFolderDialog(int nParentID)
+    {
+        JaldaVo.NewFolderInfo info = WPFPageHost.hostedPage.mc.NewFolderDialog(nParentID);
+        return info == null ? -1 : info.NewDirID;
+    }
+
+    internal static unsafe void ShowRenameKeywordDialog(
+      char* szKeyword,
+      [MarshalAs(UnmanagedType.U1)] bool bIsMarker,
+      int nAppliedImages,
+      bool* bHasSelection,
+      ATL.SmartRef* strNewName)
+    {
+        bool bSelection = *bHasSelection;
+        string sName = WPFPageHost.hostedPage.mc.RenameKeywordDlg(new string(szKeyword), bIsMarker, (long) nAppliedImages, ref bSelection);
+        *bHasSelection = bSelection;
+        fixed (char* pName = sName)
+            AssignText(strNewName, pName);
+    }
+
+    internal static unsafe void ShowVariablesList(
+      int varID,
+      sbyte* seperator,
+      sbyte* VariableTxt,
+      int x,
+      int y,
+      int with,
+      int height,
+      void* pSelvarCallback)
+    {
+        WPFPageHost.hostedPage.mc.ShowVariables(varID, new string(seperator), new string(VariableTxt), x, y, with, height, (IntPtr) pSelvarCallback);
+    }
+
+    internal static unsafe void ShowVariablesAutoComplete(
+      int varID,
+      sbyte* seperator,
+      sbyte* Filter,
+      int x,
+      int y,
+      int with,
+      int height)
+    {
+        WPFPageHost.hostedPage.mc.ShowVariablesAutoComplete(varID, new string(seperator), new string(Filter), x, y, with, height);
+    }
+
+    internal static unsafe void RunQuickSearch(
+      sbyte* Text,
+      sbyte* Dir,
+      sbyte* strResultDBFilePath,
+      sbyte* strResultTableName,
+      [MarshalAs(UnmanagedType.U1)] bool OR,
+      sbyte* strSeparators,
+      sbyte* strResultAsImageListSep,
+      [MarshalAs(UnmanagedType.U1)] bool bUseWildCards,
+      RefCounted* strResult)
+    {
+        Module1.FillHostString(strResult, WPFPageHost.hostedPage.mc.DoQuickSearch(new string(Text), new string(Dir), new string(strResultDBFilePath), new string(strResultTableName), OR, new string(strSeparators), new string(strResultAsImageListSep), bUseWildCards));
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool SetPreviewFileName(sbyte* FileName, sbyte* Filter)
+    {
+        return WPFPageHost.hostedPage.mc.SetPreviewFileName(new string(FileName), new string(Filter));
+    }
+
+    internal static unsafe void SetPreviewPicInfo(
+      int nImageID,
+      sbyte* idxOfItems,
+      sbyte* varName,
+      int Rating,
+      sbyte* FileSize,
+      sbyte* DateOfImg,
+      sbyte* imgSource,
+      [MarshalAs(UnmanagedType.U1)] bool bOnlyProxy,
+      [MarshalAs(UnmanagedType.U1)] bool bIsAsset,
+      [MarshalAs(UnmanagedType.U1)] bool bIsVideo)
+    {
+        WPFPageHost.hostedPage.mc.SetPreviewPicInfo(nImageID, new string(idxOfItems), new string(varName), Rating, new string(FileSize), new string(DateOfImg), new string(imgSource), bOnlyProxy, bIsAsset, bIsVideo);
+    }
+
+    internal static unsafe double CutVideo(sbyte* strFileName, int nImageID, double FirstFrameAt)
+    {
+        return WPFPageHost.hostedPage.mc.CutVideo(new string(strFileName), (long) nImageID, FirstFrameAt);
+    }
+
+    internal static unsafe double SelectVideoFrame(sbyte* strFileName, int nImageID, double FirstFrameAt, void* ReturnCaller)
+    {
+        return WPFPageHost.hostedPage.mc.SelectVideoFrame(new string(strFileName), (long) nImageID, FirstFrameAt, (IntPtr) ReturnCaller);
+    }
+
+    internal static unsafe void GetVideoImage(sbyte* Path, sbyte* thumbFilePath, double milliSeconds, RefCounted* strResult)
+    {
+        Module1.FillHostString(strResult, JaldaVo.MainView.GetVideoImage(new string(Path), new string(thumbFilePath), milliSeconds));
+    }
+
+    internal static unsafe void SyncMCFolder(sbyte* strImgGuids)
+    {
+        WPFPageHost.hostedPage.mc.SyncMCFolder(new string(strImgGuids));
+    }
+
+    internal static unsafe void ShowMCInfoWindow(
+      int nSLImageID,
+      sbyte* SLGuid,
+      sbyte* strMediaCenterIDs,
+      sbyte* strImageName,
+      int x,
+      int y)
+    {
+        WPFPageHost.hostedPage.mc.ShowMCInfoWnd(nSLImageID, new string(SLGuid), new string(strMediaCenterIDs), new string(strImageName), (long) x, (long) y);
+    }
+
+    internal static unsafe void ShowWelcomeDialog(sbyte* type, sbyte* permissions)
+    {
+        WPFPageHost.hostedPage.mc.OpenWelcomeDialog(new string(type), new string(permissions));
+    }
+
+    internal static unsafe void ShowClosingWindow(sbyte* strWhat)
+    {
+        WPFPageHost.hostedPage.mc.ClosingSLWindow(new string(strWhat));
+    }
+
+    internal static void OpenFilterSelector(int x, int y)
+    {
+        WPFPageHost.hostedPage.mc.OpenFilterSelector(x, y);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool UpdateProgressBarPanel(
+      int Idx,
+      sbyte* Text,
+      int Value,
+      [MarshalAs(UnmanagedType.U1)] bool bAllowCancel)
+    {
+        return WPFPageHost.hostedPage.mc.UpdateProgBarsPanel(Idx, new string(Text), Value, bAllowCancel);
+    }
+
+    internal static unsafe void SetTranslationCulture(sbyte* sCulture)
+    {
+        JaldaVo.MainView.SetTranslationCulture(new string(sCulture));
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsTimeLineSelected()
+    {
+        return WPFPageHost.hostedPage.mc.IsTimeLineSelected();
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool HasPreview()
+    {
+        return WPFPageHost.hostedPage.mc.HasPreview();
     }
 }
