@@ -641,6 +641,239 @@ internal static partial class Module1
         ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).SetTimeout(nTimeout);
     }
 
+    /// <summary>
+    /// The password becomes a SecureString before it reaches the connection. Each of the
+    /// following calls hands the status code and text back into the host's int and string, and
+    /// data texts (directory, listing) into sData.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool OpenFtpConnection(FtpPublishManaged* b, sbyte* strHost, sbyte* strUser, sbyte* strPwd, int nPort, [MarshalAs(UnmanagedType.U1)] bool bPassive, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        SecureString pwd = new SecureString();
+        foreach (char c in new string(strPwd))
+            pwd.AppendChar(c);
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).GetFtpConnection(new string(strHost), new string(strUser), pwd, nPort, bPassive, ref nStatus, ref sDesc);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    internal static unsafe void SetFtpCallbackData(FtpPublishManaged* b, void* pCallbackData)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).SetCallbackData((long)(nint)pCallbackData);
+    }
+
+    internal static unsafe void CloseFtpConnection(FtpPublishManaged* b)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).CloseConnection();
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool GetFtpCurrentDir(FtpPublishManaged* b, RefCounted* sData, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        string sResult = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).GetCurrentDir(ref sResult, ref nStatus, ref sDesc);
+        FillHostString(sData, sResult);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool SetFtpCurrentDir(FtpPublishManaged* b, sbyte* sSubDir, RefCounted* sData, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        string sResult = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).SetCurrentDir(new string(sSubDir), ref sResult, ref nStatus, ref sDesc);
+        FillHostString(sData, sResult);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool UploadFtpFile(FtpPublishManaged* b, sbyte* sLocalName, sbyte* sRemoteName, RefCounted* sData, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        string sResult = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).UploadFile(new string(sLocalName), new string(sRemoteName), ref sResult, ref nStatus, ref sDesc);
+        FillHostString(sData, sResult);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool DeleteFtpFile(FtpPublishManaged* b, sbyte* sFileName, RefCounted* sData, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        string sResult = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).DeleteFile(new string(sFileName), ref sResult, ref nStatus, ref sDesc);
+        FillHostString(sData, sResult);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool GetFtpFileDate(FtpPublishManaged* b, sbyte* sFileName, ATL.COleDateTime* dtTime, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        DateTime dtResult = new DateTime();
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).GetFileDate(new string(sFileName), ref dtResult, ref nStatus, ref sDesc);
+        *(double*)dtTime = dtResult.ToOADate();
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool GetFtpFileSize(FtpPublishManaged* b, sbyte* sFileName, long* lData, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).GetFileSize(new string(sFileName), ref *lData, ref nStatus, ref sDesc);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool ExistsFtpFile(FtpPublishManaged* b, sbyte* sFileName, long* lSize, ATL.COleDateTime* tmModified, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        DateTime dtResult = new DateTime();
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).ExistsFile(new string(sFileName), ref *lSize, ref dtResult, ref nStatus, ref sDesc);
+        *(double*)tmModified = dtResult.ToOADate();
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool RenameFtpFile(FtpPublishManaged* b, sbyte* sExistingFileName, sbyte* sNewFileName, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).RenameFile(new string(sExistingFileName), new string(sNewFileName), ref nStatus, ref sDesc);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool CreateFtpDirectory(FtpPublishManaged* b, sbyte* sNewDirName, int* nStatusCode, RefCounted* sStatusDescription, [MarshalAs(UnmanagedType.U1)] bool bPathIsAbsolute)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).CreateDirectory(new string(sNewDirName), ref nStatus, ref sDesc, bPathIsAbsolute);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool CreateFtpDirRecursively(FtpPublishManaged* b, sbyte* sNewDirName, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).CreateDirRecursively(new string(sNewDirName), ref nStatus, ref sDesc);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool ListFtpDirectory(FtpPublishManaged* b, sbyte* sDirName, RefCounted* sData, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        string sResult = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).ListDirectory(new string(sDirName), ref sResult, ref nStatus, ref sDesc);
+        FillHostString(sData, sResult);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool GetFtpDirectoryList(FtpPublishManaged* b, sbyte* sDirName, RefCounted* sData, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        string sResult = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).GetDirectoryList(new string(sDirName), ref sResult, ref nStatus, ref sDesc);
+        FillHostString(sData, sResult);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool DeleteFtpDirectory(FtpPublishManaged* b, sbyte* sDirName, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).DeleteDirectory(new string(sDirName), ref nStatus, ref sDesc);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsFtpDirectoryEmpty(FtpPublishManaged* b, sbyte* sDirName, int* nStatusCode, RefCounted* sStatusDescription)
+    {
+        nint handle = new IntPtr(*(void**)b);
+        GCHandle gcHandle = (GCHandle)handle;
+        int nStatus = *nStatusCode;
+        string sDesc = "";
+        bool bResult = ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).DirectoryIsEmpty(new string(sDirName), ref nStatus, ref sDesc);
+        *nStatusCode = nStatus;
+        FillHostString(sStatusDescription, sDesc);
+        return bResult;
+    }
+
     internal static void SetSpaceQuota(UInt64 lSLQuotaAvailable, UInt64 lSLQuotaUsed)
     {
         // The quota figures are process-wide statics shared by all callers; a later call
