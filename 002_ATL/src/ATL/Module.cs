@@ -323,6 +323,70 @@ internal partial class Module1
         return ((StudioLineDB.SLSearchResults)((GCHandle)handlePtr).Target).IsSQLServer();
     }
 
+    /// <summary>
+    /// Puts a new SLSearchResults into the slot: its GCHandle goes into the first four bytes,
+    /// where the other search-results calls read it and CloseSearchResults frees it.
+    /// </summary>
+    internal unsafe static DBSearchResults* CreateSearchResults(DBSearchResults* results, sbyte* szConnectionString, sbyte* szSearchResultDBFilePath)
+    {
+        IntPtr handlePtr = (IntPtr)GCHandle.Alloc(new StudioLineDB.SLSearchResults(new string(szConnectionString), new string(szSearchResultDBFilePath)));
+        *(int*)results = handlePtr.ToInt32();
+        return results;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool CreateSearchResultsTable(DBSearchResults* results, [MarshalAs(UnmanagedType.U1)] bool bTempTable)
+    {
+        IntPtr handlePtr = new IntPtr(*(int*)results);
+        return ((StudioLineDB.SLSearchResults)((GCHandle)handlePtr).Target).CreateSearchResultsTable(bTempTable);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool CopyToSearchResults(DBSearchResults* results, sbyte* szImageList, sbyte* szSeparators, [MarshalAs(UnmanagedType.U1)] bool bTempTable)
+    {
+        IntPtr handlePtr = new IntPtr(*(int*)results);
+        return ((StudioLineDB.SLSearchResults)((GCHandle)handlePtr).Target).CopyToSearchResults(new string(szImageList), new string(szSeparators).ToCharArray(), bTempTable);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool CopyToSearchResultsSQL(DBSearchResults* results, sbyte* szSQLCmd, int nColImageID)
+    {
+        IntPtr handlePtr = new IntPtr(*(int*)results);
+        return ((StudioLineDB.SLSearchResults)((GCHandle)handlePtr).Target).CopyToSearchResultsSQL(new string(szSQLCmd), nColImageID);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool ExecuteSearchQuery(DBSearchResults* results, sbyte* szCmd)
+    {
+        IntPtr handlePtr = new IntPtr(*(int*)results);
+        return ((StudioLineDB.SLSearchResults)((GCHandle)handlePtr).Target).ExecuteSearchQuery(new string(szCmd));
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool AddSearchHitScore(DBSearchResults* results)
+    {
+        IntPtr handlePtr = new IntPtr(*(int*)results);
+        return ((StudioLineDB.SLSearchResults)((GCHandle)handlePtr).Target).AddHitScore();
+    }
+
+    internal unsafe static void DeleteSearchResults(DBSearchResults* results, [MarshalAs(UnmanagedType.U1)] bool bTempTable)
+    {
+        IntPtr handlePtr = new IntPtr(*(int*)results);
+        ((StudioLineDB.SLSearchResults)((GCHandle)handlePtr).Target).DeleteSearchResults(bTempTable);
+    }
+
+    internal unsafe static void GetSearchTableQueryName(DBSearchResults* results, [MarshalAs(UnmanagedType.U1)] bool bTempTable, RefCounted* strName)
+    {
+        IntPtr handlePtr = new IntPtr(*(int*)results);
+        FillHostString(strName, ((StudioLineDB.SLSearchResults)((GCHandle)handlePtr).Target).GetSearchTableQueryName(bTempTable));
+    }
+
+    internal unsafe static void GetSearchLastError(DBSearchResults* results, RefCounted* strError)
+    {
+        IntPtr handlePtr = new IntPtr(*(int*)results);
+        FillHostString(strError, ((StudioLineDB.SLSearchResults)((GCHandle)handlePtr).Target).GetLastError());
+    }
+
     internal unsafe static void AssignBstr(ATL.CComBSTR* bstr, char* src)
     {
         // Assigning the string already held does nothing, so it is not freed while still in use.
