@@ -707,12 +707,11 @@ namespace JaldaVo
 			if (Room != StudioLineRoom.Gallery)				
 			{
 				// An open geo view is closed and its column widths restored before the room
-				// changes.
+				// changes (unchecking GeoExplore runs CloseGeoExplorer).
 				if (GeoViewHost.Visibility == Visibility.Visible)
 				{
 					ThumbNails.IsChecked = true;
 					GeoExplore.IsChecked = false;
-					CloseGeoExplorer();
 				}
 				actH.Perform("SetRoom", "Web");
 				Room = StudioLineRoom.Gallery;
@@ -729,7 +728,6 @@ namespace JaldaVo
 				{
 					ThumbNails.IsChecked = true;
 					GeoExplore.IsChecked = false;
-					CloseGeoExplorer();
 				}
 				actH.Perform("SetRoom", "Collagen");
 				Room = StudioLineRoom.PrintCollage;

@@ -760,7 +760,7 @@ namespace JaldaVo
             // hotkeys. Alt+0 has no in-window counterpart.
             if (System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.LeftAlt))
             {
-                switch (e.Key)
+                switch (e.Key == Key.System ? e.SystemKey : e.Key)
                 {
                     case Key.D1: e.Handled = true; hotKeysMiniatur_Pressed(sender, e); break;
                     case Key.D2: e.Handled = true; hotKeysDetail_Pressed(sender, e); break;
