@@ -120,18 +120,16 @@ internal partial class Module1
     internal static unsafe void FillSearchString(
       RefCounted* strValue)
     {
-        // The ANSI copy only lives until FreeHGlobal, so ddg must copy the text into strValue
-        // rather than keep pDst.
-        sbyte* pDst = (sbyte*) (void*) (nint) Marshal.StringToHGlobalAnsi(WPFPageHost.hostedPage.mc.SearchString);
-        Module1.ddg(strValue, pDst);
-        Marshal.FreeHGlobal((IntPtr) (void*) pDst);
+        Module1.FillHostString(strValue, WPFPageHost.hostedPage.mc.SearchString);
     }
 
     /// <summary>
-    /// Hands a text back into the host's string the same way FillSearchString does.
+    /// Hands a text back into the host's string as an ANSI copy.
     /// </summary>
     internal static unsafe void FillHostString(RefCounted* strValue, string sValue)
     {
+        // The ANSI copy only lives until FreeHGlobal, so ddg must copy the text into strValue
+        // rather than keep pDst.
         sbyte* pDst = (sbyte*) (void*) (nint) Marshal.StringToHGlobalAnsi(sValue);
         Module1.ddg(strValue, pDst);
         Marshal.FreeHGlobal((IntPtr) (void*) pDst);
