@@ -1,22 +1,11 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using JaldaVo.Tests;
 using Xunit;
 
 namespace ATL.Tests
 {
-    // Runs against the local FTPS server that tests/ftp/start-ftps.sh starts (.ci/run sources it).
-    public sealed class FtpsFactAttribute : FactAttribute
-    {
-        public FtpsFactAttribute()
-        {
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("FTPS_TEST_PORT")))
-            {
-                Skip = "FTPS_TEST_PORT/USER/PASSWORD/DIR are not set: source tests/ftp/start-ftps.sh first";
-            }
-        }
-    }
-
     public class FtpForwarderTests
     {
         private static unsafe sbyte* Ansi(string s) => (sbyte*)Marshal.StringToHGlobalAnsi(s);
