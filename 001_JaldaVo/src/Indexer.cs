@@ -2474,7 +2474,8 @@ namespace JaldaVo
             {
                 lock (_indexReaderLock)
                 {
-                    string escStr = escaped(Text, null);
+                    // With wildcards allowed, '*' and '?' stay unescaped for the wildcard query below.
+                    string escStr = escaped(Text, bUseWildCards ? new char[] { '-', '+', '(', ')', '{', '}', '[', ']', '^', '"', '~', ':', '\\' } : null);
                     string ret = "";
                     string strQuery;
                     // One word becomes a single Cont query: a wildcard query when wildcards are
