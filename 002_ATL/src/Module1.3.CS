@@ -492,6 +492,104 @@ internal partial class Module1
     return result;
   }
 
+  /// <summary>
+  /// Closes the web view of the host: the control (+896) is closed and its handle freed, its child
+  /// window (+888) destroyed and zeroed.
+  /// </summary>
+  internal static unsafe void ClearWebViewState(SLWebView2Host* self)
+  {
+    if (*(int*)((nint)self + 896) != 0)
+    {
+      GetWebViewCtrl((WebViewHandle*)((nint)self + 896)).CloseWebView();
+      FreeWebViewHandle((WebViewHandle*)((nint)self + 896));
+    }
+    if (*(int*)((nint)self + 888) != 0)
+    {
+      HwndSource.FromHwnd(new System.IntPtr(*(int*)((nint)self + 888)))?.Dispose();
+      *(int*)((nint)self + 888) = 0;
+    }
+  }
+
+  internal static unsafe CWnd* GetWebViewWindow(SLWebView2Host* self)
+  {
+    return WndFromHandle(*(HWND__**)((nint)self + 888));
+  }
+
+  internal static unsafe void CreateWebViewIntern(SLWebView2Wnd* self)
+  {
+    CreateWebView2(self);
+  }
+
+  /// <summary>
+  /// Gives the window's SLWebView2Host (+128), when it has no web view yet (+896 is 0), a new
+  /// SLWebView2Ctrl (its language is the one SetWebViewLanguage set): its GCHandle at +896, shown
+  /// in a child window of the host's window (+32) with WebViewWndSourceHook, that window at +888.
+  /// The control's callbacks go to the host through OnWebView2Callback.
+  /// </summary>
+  internal static unsafe void CreateWebView2(SLWebView2Wnd* self)
+  {
+    SLWebView2Host* host = (SLWebView2Host*)*(int*)((nint)self + 128);
+    if (host != null && *(int*)((nint)host + 896) == 0)
+    {
+      JaldaVo.SLWebView2Ctrl webView = new JaldaVo.SLWebView2Ctrl();
+      webView.m_pWebView2Callback = new JaldaVo.SLWebView2Ctrl.SLWebView2Callback(OnWebView2Callback);
+      webView.m_pCallbackData = (long)(nint)host;
+      System.IntPtr handlePtr = (nint)System.Runtime.InteropServices.GCHandle.Alloc(webView);
+      *(int*)((nint)host + 896) = (int)handlePtr.ToPointer();
+      *(int*)((nint)host + 888) = (int)CreateChildSource(*(HWND__**)((nint)host + 32), new HwndSourceHook(WebViewWndSourceHook), webView).Handle;
+    }
+  }
+
+  /// <summary>
+  /// The web view's callback (navigation completed, DOM loaded, external.InvokeCallback): its
+  /// function and parameter go to the host whose pointer is the callback data.
+  /// </summary>
+  internal static unsafe void OnWebView2Callback(long pCallbackData)
+  {
+    SLWebView2Host* host = (SLWebView2Host*)(nint)pCallbackData;
+    JaldaVo.SLWebView2Ctrl webView = GetWebViewCtrl((WebViewHandle*)((nint)host + 896));
+    fixed (char* szFunction = webView.m_CallbackData.m_sFunction, szParam = webView.m_CallbackData.m_sParam)
+    {
+      WebViewCallback(host, szFunction, szParam);
+    }
+  }
+
+  /// <summary>
+  /// Runs the page's script function sFunction with the given text as its one parameter (none when
+  /// szParam is null); the script's result is not waited for.
+  /// </summary>
+  internal static unsafe void ExecuteWebViewScript(SLWebView2Host* self, char* szFunction, char* szParam)
+  {
+    uint handle = (uint)(*(int*)((nint)self + 896));
+    if (handle != 0u)
+    {
+      GetWebViewCtrl((WebViewHandle*)((nint)self + 896)).ExecuteScriptFunction(new string(szFunction), szParam == null ? new object[0] : new object[] { new string(szParam) });
+    }
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool HasWebView2InitFailed(SLWebView2Host* self, RefCounted* sError)
+  {
+    bool failed = false;
+    uint handle = (uint)(*(int*)((nint)self + 896));
+    if (handle != 0u)
+    {
+      string error = "";
+      failed = GetWebViewCtrl((WebViewHandle*)((nint)self + 896)).HasWebView2InitFailed(ref error);
+      FillHostString(sError, error);
+    }
+    return failed;
+  }
+
+  internal static unsafe void PrepareCloseWebView(SLWebView2Host* self)
+  {
+    uint handle = (uint)(*(int*)((nint)self + 896));
+    if (handle != 0u)
+    {
+      GetWebViewCtrl((WebViewHandle*)((nint)self + 896)).PrepareCloseWebView();
+    }
+  }
+
   internal static unsafe void ResetWebView(SLWebView2Host* self)
   {
     ClearWebViewState(self);
@@ -730,6 +828,17 @@ internal partial class Module1
     *(sbyte*)((nint)self + 8) = 1;
   }
 
+  /// <summary>
+  /// Creates the filter-preset pane of a SLWpfFilterPresetsHost: a FilterPresets in a child window
+  /// of pWnd's window, its slot at +36 of the host; its actions go to the host.
+  /// </summary>
+  internal static unsafe void AttachPresetsHost(SLWpfFilterPresetsHost* self, CWnd* pWnd)
+  {
+    JaldaVo.FilterPresets presets = new JaldaVo.FilterPresets();
+    SetFilterPresets(AllocFilterPresetsHandle((FilterPresetsHandle*)((nint)self + 36)), presets);
+    CreateDlgHostWindow((SLWPFDlgHost*)self, *(HWND__**)((nint)pWnd + 32), presets, presets.actH);
+  }
+
   internal static unsafe void ResizeFilterPresets(SLWpfFilterPresets* self, int cx, int cy)
   {
     if (*(byte*)((nint)self + 8) != 0)
@@ -759,6 +868,38 @@ internal partial class Module1
     if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
     {
       GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).SetSaveButtonState(bEnabled);
+    }
+  }
+
+  internal static unsafe void AddFilterPreset(SLWpfFilterPresets* self, sbyte* szFilterID, sbyte* szPresetName, sbyte* szFilters)
+  {
+    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    {
+      GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).AddFilterPreset(new string(szFilterID), new string(szPresetName), new string(szFilters));
+    }
+  }
+
+  internal static unsafe void SelectFilterPreset(SLWpfFilterPresets* self, sbyte* szFilterID)
+  {
+    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    {
+      GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).SelectFilterPreset(new string(szFilterID));
+    }
+  }
+
+  internal static unsafe void SetFilterPresetItemData(SLWpfFilterPresets* self, sbyte* szFilterID, sbyte* szPresetName, sbyte* szFilters)
+  {
+    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    {
+      GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).SetItemData(new string(szFilterID), new string(szPresetName), new string(szFilters));
+    }
+  }
+
+  internal static unsafe void DeleteFilterPreset(SLWpfFilterPresets* self, sbyte* szFilterID)
+  {
+    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    {
+      GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).DeleteFilterPreset(new string(szFilterID));
     }
   }
 
@@ -831,9 +972,30 @@ internal partial class Module1
     return self;
   }
 
+  /// <summary>
+  /// Opens the zip file at szFileName: its HMZipFile is kept in a GCHandle at +0.
+  /// </summary>
+  internal static unsafe ZipArchiveM* OpenZipArchive(ZipArchiveM* self, sbyte* szFileName)
+  {
+    System.IntPtr handlePtr = (nint)System.Runtime.InteropServices.GCHandle.Alloc(new HMZipArchiveLib.HMZipFile(new string(szFileName)));
+    *(int*)self = (int)handlePtr.ToPointer();
+    return self;
+  }
+
   internal static unsafe void CloseZipArchive(ZipArchiveM* self)
   {
     CloseZipArchiveCore(self);
+  }
+
+  internal static unsafe void CloseZipArchiveCore(ZipArchiveM* self)
+  {
+    uint handle = (uint)(*(int*)self);
+    if (handle != 0u)
+    {
+      nint handlePtr = new System.IntPtr(handle);
+      ((System.Runtime.InteropServices.GCHandle)handlePtr).Free();
+      *(int*)self = 0;
+    }
   }
 
   [return: MarshalAs(UnmanagedType.U1)]

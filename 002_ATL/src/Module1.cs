@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Security;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Media;
 
 internal static partial class Module1
 {
@@ -335,6 +338,42 @@ internal static partial class Module1
         }
     }
 
+    /// <summary>
+    /// Shows a hosted control in a new SLWPFDlgHostGrid, in an HwndSource child of hWndParent with
+    /// ChildHwndSourceHook: the grid goes into the host's slot at +12, the child window to +8 and
+    /// the parent to +16. The control's actions (SLAction.Perform raises "Importer", which bubbles
+    /// only within its own HwndSource) go to the host, as the page's do.
+    /// </summary>
+    internal static unsafe HWND__* CreateDlgHostWindow(SLWPFDlgHost* b, HWND__* hWndParent, UIElement control, JaldaVo.SLAction action)
+    {
+        SLWPFDlgHostGrid grid = new SLWPFDlgHostGrid();
+        grid.Children.Add(control);
+        grid.AddHandler(JaldaVo.SLAction.ActionEvent, new RoutedEventHandler((sender, e) => WPFButtonClicked(sender, new MyPageEventArgs(action.Action, action.ActionParam))));
+        SetHostGrid(AllocEmptyHostGridHandle((SmartBuffer*)((byte*)b + 12)), grid);
+        HWND__* hWnd = (HWND__*)CreateChildSource(hWndParent, new HwndSourceHook(ChildHwndSourceHook), grid).Handle;
+        *(HWND__**)((byte*)b + 8) = hWnd;
+        *(HWND__**)((byte*)b + 16) = hWndParent;
+        return hWnd;
+    }
+
+    /// <summary>
+    /// A visible HwndSource child window filling the client area of hWndParent, with the given
+    /// hook and root. The host sizes it from then on.
+    /// </summary>
+    internal static unsafe HwndSource CreateChildSource(HWND__* hWndParent, HwndSourceHook hook, Visual root)
+    {
+        int* rect = stackalloc int[4];
+        GetClientRect(hWndParent, (tagRECT*)rect);
+        HwndSourceParameters parameters = new HwndSourceParameters("SLWPFDlgHost", rect[2] - rect[0], rect[3] - rect[1]);
+        parameters.ParentWindow = (IntPtr)hWndParent;
+        parameters.SetPosition(0, 0);
+        parameters.WindowStyle = 0x50000000; // WS_CHILD | WS_VISIBLE
+        HwndSource source = new HwndSource(parameters);
+        source.AddHook(hook);
+        source.RootVisual = root;
+        return source;
+    }
+
     [SecuritySafeCritical]
     internal static unsafe JaldaVo.SLAction GetAction(NativeHandleHolder* b)
     {
@@ -595,6 +634,36 @@ internal static partial class Module1
         return b;
     }
 
+    /// <summary>
+    /// Creates the WPF edit control of a CSLWpfEditCtrl (parent): an SLEditCtrl, multi-line when
+    /// asked, in a child window of the parent's window; its slot is +36 of the host, and +40 marks
+    /// the host set up. Each typed text is kept in the parent's text (+136) before the host is told
+    /// of it, so SetEditTextLength hands it back.
+    /// </summary>
+    internal static unsafe HWND__* CreateEditHostWindow(SLWpfEditCtrlHost* host, CWnd* parent, [MarshalAs(UnmanagedType.U1)] bool bMultiLine)
+    {
+        JaldaVo.SLEditCtrl edit = new JaldaVo.SLEditCtrl();
+        if (bMultiLine)
+        {
+            edit.SetEditMultiLine();
+        }
+        SetEditControl(AllocEditControlHandle((EditControlHandle*)((byte*)host + 36)), edit);
+        IntPtr text = (IntPtr)((byte*)parent + 136);
+        edit.AddHandler(JaldaVo.SLAction.ActionEvent, new RoutedEventHandler((sender, e) =>
+        {
+            if (edit.actH.Action == "OnTextChanged")
+            {
+                fixed (char* chars = edit.actH.ActionParam)
+                {
+                    AssignText((ATL.SmartRef*)text, chars);
+                }
+            }
+        }));
+        HWND__* hWnd = CreateDlgHostWindow((SLWPFDlgHost*)host, *(HWND__**)((byte*)parent + 32), edit, edit.actH);
+        *(int*)((byte*)host + 40) = 1;
+        return hWnd;
+    }
+
     internal static unsafe void ApplyDummyDialogSettings(CExrResDlgDummy* b, sbyte* pszSection, sbyte* pszEntry, [MarshalAs(UnmanagedType.U1)] bool bForceHideWindow)
     {
     }
@@ -667,6 +736,16 @@ internal static partial class Module1
         nint handle = new IntPtr(*(void**)b);
         GCHandle gcHandle = (GCHandle)handle;
         ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).SetCallbackData((long)(nint)pCallbackData);
+        ((FtpPublishing.SLFtpConnectionSSL)gcHandle.Target).UploadCallback = new FtpPublishing.UploadCallback(OnFtpUploadProgress);
+    }
+
+    /// <summary>
+    /// Each block an upload sends: the bytes of the block, those sent so far and the request's
+    /// content length go to the host with its callback data.
+    /// </summary>
+    internal static unsafe void OnFtpUploadProgress(int nBytesSent, long nBytesTotal, long nContentLength, long pData)
+    {
+        FtpUploadProgress((void*)(nint)pData, nBytesSent, nBytesTotal, nContentLength);
     }
 
     internal static unsafe void CloseFtpConnection(FtpPublishManaged* b)

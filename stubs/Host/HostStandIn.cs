@@ -5,7 +5,10 @@
 // - PerformAction keeps each action and parameter it gets in PerformedActions (a caller can read
 //   them) and writes a TraceLog line, so a run shows what reached the host;
 // - TestUserPrivilege and IsFeatureAllowed answer "not allowed" unless the caller has set
-//   UserPrivileges or AllowedFeatures itself.
+//   UserPrivileges or AllowedFeatures itself;
+// - the host functions that the bridge's own callbacks call and no declaration of the host names
+//   (FtpUploadProgress, WebViewCallback) keep each call as a line in HostCalls and write it to the
+//   TraceLog, as PerformAction does.
 using System.Collections.Generic;
 using JaldaVo;
 
@@ -31,6 +34,27 @@ internal static partial class Module1
             PerformedActions.Add(new KeyValuePair<string, string>(strAction, strParam));
         }
         TraceLog.Log($"PerformAction {strAction} ({strParam})");
+    }
+
+    internal static readonly List<string> HostCalls = new List<string>();
+
+    private static void RecordHostCall(string sCall)
+    {
+        lock (HostCalls)
+        {
+            HostCalls.Add(sCall);
+        }
+        TraceLog.Log(sCall);
+    }
+
+    internal static unsafe void FtpUploadProgress(void* pCallbackData, int nBytesSent, long nBytesTotal, long nContentLength)
+    {
+        RecordHostCall($"FtpUploadProgress {(long)pCallbackData} {nBytesSent} {nBytesTotal} {nContentLength}");
+    }
+
+    internal static unsafe void WebViewCallback(SLWebView2Host* host, char* szFunction, char* szParam)
+    {
+        RecordHostCall($"WebViewCallback {(long)host} {new string(szFunction)} ({new string(szParam)})");
     }
 
     internal static unsafe void PerformCommand(SLActionPerformCommandM* b, SLCommandArgs args)
@@ -75,7 +99,6 @@ internal static partial class Module1
     internal static unsafe CContainer* GetWatermarkWrapper(SLWPFWatermarkDlgHost* host) => null;
     internal static unsafe void SetWrapperXmlData(CContainer* wrapper, char* szXMLConfigStream, sbyte* strXMLDir, bool bDefaultEmpty) { }
     internal static unsafe void ParseWatermarkVariables(SLExportManaged* export, tagBITMAPINFOHEADER** ppImage, sbyte* szWatermarkBasePath, sbyte* szWatermarkSetting, SLWatermarkParseVariablesCallbackData* pData) { }
-    internal static unsafe HWND__* CreateEditHostWindow(SLWpfEditCtrlHost* host, CWnd* parent, bool bMultiLine) => null;
     internal static unsafe void FinishPendingImageRelease(SLExportWpf* export) { }
     internal static unsafe void HideShowWorking(ShowWorkingManaged* showWorking) { }
     internal static unsafe void DestroyDirsDB(DirsDB* db) { }
@@ -83,11 +106,5 @@ internal static partial class Module1
     internal static unsafe void DestroyParameter(Parameter* parameter) { }
     internal static unsafe void OnSearchReplaceDone(CDescriptorScrollView* view, bool bOK, bool bUpdate) { }
     internal static unsafe void DisplaySearchReplaceDone(CIADisplay* display, bool bOK) { }
-    internal static unsafe void ClearWebViewState(SLWebView2Host* host) { }
-    internal static unsafe void CreateWebViewIntern(SLWebView2Wnd* wnd) { }
-    internal static unsafe void CreateWebView2(SLWebView2Wnd* wnd) { }
-    internal static unsafe CWnd* GetWebViewWindow(SLWebView2Host* host) => null;
-    internal static unsafe void AttachPresetsHost(SLWpfFilterPresetsHost* host, CWnd* parent) { }
-    internal static unsafe void CloseZipArchiveCore(ZipArchiveM* archive) { }
     internal static int GetNativeZipEntryCount(uint archive) => 0;
 }

@@ -34,9 +34,13 @@ namespace ATL.Tests
             byte[] content = new byte[10000];
             new Random(7).NextBytes(content);
             File.WriteAllBytes(sLocal, content);
+            Module1.SetFtpCallbackData(ftp, (void*)1234);
             Assert.True(Module1.UploadFtpFile(ftp, Ansi(sLocal), Ansi(sDir + "/a.jpg"), null, &nStatus, null));
             File.Delete(sLocal);
             Assert.Equal(content, File.ReadAllBytes(Path.Combine(sServerDir, sDir, "a.jpg")));
+            // The progress of each 4096-byte block reached the host with its callback data.
+            lock (Module1.HostCalls)
+                Assert.Contains(Module1.HostCalls, c => c.StartsWith("FtpUploadProgress 1234 1808 10000 "));
 
             Assert.True(Module1.ListFtpDirectory(ftp, Ansi(sDir), null, &nStatus, null));
             Assert.False(Module1.IsFtpDirectoryEmpty(ftp, Ansi(sDir), &nStatus, null));

@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.InteropServices;
-using HMZipArchiveLib;
 using Xunit;
 
 namespace ATL.Tests
@@ -11,7 +10,7 @@ namespace ATL.Tests
     public class ZipArchiveTests
     {
         [Fact]
-        public unsafe void The_bridge_counts_and_shortens_the_entries_of_its_zip_file()
+        public unsafe void The_bridge_opens_its_zip_file_counts_and_shortens_the_entries_and_closes_it()
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zip");
             using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
@@ -19,21 +18,22 @@ namespace ATL.Tests
                 zip.CreateEntry("Urlaub/Sonnenuntergang.jpg");
                 zip.CreateEntry("a.txt");
             }
-            // The native half kept the zip file in a GCHandle at +0 of the wrapper.
-            GCHandle handle = GCHandle.Alloc(new HMZipFile(path));
             int* archive = stackalloc int[2];
-            archive[0] = (int)GCHandle.ToIntPtr(handle);
-            archive[1] = 0;
+            IntPtr pPath = Marshal.StringToHGlobalAnsi(path);
+            Module1.InitZipArchive((ZipArchiveM*)archive);
+            Module1.OpenZipArchive((ZipArchiveM*)archive, (sbyte*)pPath);
             try
             {
                 Assert.Equal(2, Module1.GetZipEntryCount((ZipArchiveM*)archive));
                 Module1.ShortenZipEntryNames((ZipArchiveM*)archive, 12);
                 using (ZipArchive zip = ZipFile.OpenRead(path))
                     Assert.Equal(new[] { "Urlaub/S.jpg", "a.txt" }, zip.Entries.Select(e => e.FullName).OrderBy(n => n, StringComparer.Ordinal));
+                Module1.CloseZipArchive((ZipArchiveM*)archive);
+                Assert.True(Module1.IsZipArchiveEmpty((ZipArchiveM*)archive));
             }
             finally
             {
-                handle.Free();
+                Marshal.FreeHGlobal(pPath);
                 File.Delete(path);
             }
         }
