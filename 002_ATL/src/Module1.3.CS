@@ -280,6 +280,29 @@ internal partial class Module1
   {
   }
 
+  /// <summary>
+  /// Opens the export-descriptors dialog modally with the host's values: the variables and their
+  /// localized names, the number of selected images, the folder (-1 none), its image count and
+  /// whether it has subfolders. Hands back OK, the mode, the format and the field separator.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool ShowExportDescriptorsDialog(SLExportDescriptors* self, sbyte* szVariables, sbyte* szLocalizedVariables, int nSelectedImages, int nExportDir, int nExportDirImageCount, [MarshalAs(UnmanagedType.U1)] bool bExportDirHasSubfolders, int* nExportMode, int* nExportTo, sbyte* cFieldSep)
+  {
+    JaldaVo.ExportDescriptorsSettings settings = new JaldaVo.ExportDescriptorsSettings();
+    settings._sVariables = new string(szVariables);
+    settings._sLocalizedVariables = new string(szLocalizedVariables);
+    settings._nSelectedImages = nSelectedImages;
+    settings._nExportDir = nExportDir;
+    settings._nExportDirImageCount = nExportDirImageCount;
+    settings._bExportDirHasSubfolders = bExportDirHasSubfolders;
+    JaldaVo.ExportDescriptors dialog = new JaldaVo.ExportDescriptors(settings);
+    bool bOK = dialog.ShowDialog() == true;
+    *nExportMode = (int)dialog.DlgExportDescriptorSettings._ExportMode;
+    *nExportTo = (int)dialog.DlgExportDescriptorSettings._ExportTo;
+    *cFieldSep = (sbyte)dialog.DlgExportDescriptorSettings._cFieldSep;
+    return bOK;
+  }
+
   internal static unsafe void CloseImgDirsDatabases(ImgDirsDB* self)
   {
     ImgDirsDB* databases = (ImgDirsDB*)((nint)self + 28);
@@ -1043,11 +1066,112 @@ internal partial class Module1
 
   internal static unsafe MCEmailTransfer* AsEmailTransfer(MCEmailTransfer* self)
   {
+    // The mail-transfer service client is kept in a GCHandle at +0 for the forwarders below.
+    System.IntPtr handlePtr = (nint)System.Runtime.InteropServices.GCHandle.Alloc(new JaldaVo.MCMailTransfer());
+    *(int*)self = (int)handlePtr.ToPointer();
     return self;
   }
 
   internal static unsafe void ReleaseEmailTransfer(MCEmailTransfer* self)
   {
+    uint handle = (uint)(*(int*)self);
+    if (handle != 0u)
+    {
+      nint handlePtr = new System.IntPtr(handle);
+      System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handlePtr;
+      ((JaldaVo.MCMailTransfer)gcHandle.Target).Dispose();
+      gcHandle.Free();
+      *(int*)self = 0;
+    }
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool GetMailMaxUploadSize(MCEmailTransfer* self, sbyte* szMCUserTok, long* lMax)
+  {
+    nint handlePtr = new System.IntPtr(*(int*)self);
+    System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handlePtr;
+    return ((JaldaVo.MCMailTransfer)gcHandle.Target).GetMaxUploadSize(new string(szMCUserTok), ref *lMax);
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool StartMailUpload(MCEmailTransfer* self, sbyte* szMCUserTok, sbyte* szName, sbyte* szMailAddress, sbyte* szLanguage, long lFileSize, sbyte* szFileExtensions, RefCounted* sToken)
+  {
+    nint handlePtr = new System.IntPtr(*(int*)self);
+    System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handlePtr;
+    string token = "";
+    bool bResult = ((JaldaVo.MCMailTransfer)gcHandle.Target).StartUpload(new string(szMCUserTok), new string(szName), new string(szMailAddress), new string(szLanguage), lFileSize, new string(szFileExtensions), ref token);
+    FillHostString(sToken, token);
+    return bResult;
+  }
+
+  /// <summary>
+  /// Sends nSize bytes of pBuff as block nIndex of the upload; texts of a failure come back in sError.
+  /// </summary>
+  internal static unsafe long UploadMailBlock(MCEmailTransfer* self, byte* pBuff, int nSize, sbyte* szToken, long nIndex, RefCounted* sError)
+  {
+    nint handlePtr = new System.IntPtr(*(int*)self);
+    System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handlePtr;
+    byte[] buff = new byte[nSize];
+    Marshal.Copy((System.IntPtr)pBuff, buff, 0, nSize);
+    string error = "";
+    long nResult = ((JaldaVo.MCMailTransfer)gcHandle.Target).Upload(buff, new string(szToken), nIndex, ref error);
+    FillHostString(sError, error);
+    return nResult;
+  }
+
+  internal static unsafe long FinalizeMailUpload(MCEmailTransfer* self, sbyte* szToken, sbyte* szMailTo, sbyte* szMailMsg, sbyte* szMailSubject, sbyte* szMailLanguage, sbyte* szFileName, sbyte* szBackground, sbyte* szExpiry, sbyte* szPwd, int nMaxDownloads, sbyte* szEncryptHash)
+  {
+    nint handlePtr = new System.IntPtr(*(int*)self);
+    System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handlePtr;
+    return ((JaldaVo.MCMailTransfer)gcHandle.Target).FinalizeUpload(new string(szToken), new string(szMailTo), new string(szMailMsg), new string(szMailSubject), new string(szMailLanguage), new string(szFileName), new string(szBackground), new string(szExpiry), new string(szPwd), nMaxDownloads, new string(szEncryptHash));
+  }
+
+  internal static unsafe int GetMailDownloadStatus(MCEmailTransfer* self, sbyte* szToken)
+  {
+    nint handlePtr = new System.IntPtr(*(int*)self);
+    System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handlePtr;
+    return ((JaldaVo.MCMailTransfer)gcHandle.Target).GetDownloadStatus(new string(szToken));
+  }
+
+  /// <summary>
+  /// Opens the send-by-mail window modally: MCOneSendMailWnd for images (nMode 0, szFiles the image
+  /// list), MCSendMailWnd for files (nMode 1, szFiles one path a line). Its result starts from the
+  /// host's sender, user and upload quota (KB); the user's texts and options come back into the
+  /// host's strings and values, and the answer is the result's bOk.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool ShowSendMailDialog(MCEmailTransfer* self, int nMode, sbyte* szFiles, sbyte* szMailFrom, sbyte* szUserFrom, long lMailQuota,
+    RefCounted* sMailTo, RefCounted* sMailToLang, RefCounted* sMailFrom, RefCounted* sMailFromLang, RefCounted* sUserFrom, RefCounted* sMailSubject, RefCounted* sMailMsg,
+    RefCounted* sMailBackground, RefCounted* sMailPwd, RefCounted* sMailExpiry, bool* bMailEncryptFiles, int* nMaxDownloads)
+  {
+    JaldaVo.MCSendMailResult result = new JaldaVo.MCSendMailResult();
+    result.eSendMailDlgMode = (JaldaVo.MCSendMailResult.MCSendMailDlgMode)nMode;
+    result.sMailFrom = new string(szMailFrom);
+    result.sUserFrom = new string(szUserFrom);
+    result.lMailQuota = lMailQuota;
+    if (result.eSendMailDlgMode == JaldaVo.MCSendMailResult.MCSendMailDlgMode.MCSendMailDlgModeFiles)
+    {
+      result.sMailFilesToSend = new string(szFiles);
+      new JaldaVo.MCSendMailWnd(result).ShowDialog();
+    }
+    else
+    {
+      result.exportSettings.sExportImageList = new string(szFiles);
+      new JaldaVo.MCOneSendMailWnd(result).ShowDialog();
+    }
+    FillHostString(sMailTo, result.sMailTo);
+    FillHostString(sMailToLang, result.sMailToLang);
+    FillHostString(sMailFrom, result.sMailFrom);
+    FillHostString(sMailFromLang, result.sMailFromLang);
+    FillHostString(sUserFrom, result.sUserFrom);
+    FillHostString(sMailSubject, result.sMailSubject);
+    FillHostString(sMailMsg, result.sMailMsg);
+    FillHostString(sMailBackground, result.sMailBackground);
+    FillHostString(sMailPwd, result.sMailPwd);
+    FillHostString(sMailExpiry, result.sMailExpiry);
+    *bMailEncryptFiles = result.bMailEncryptFiles;
+    *nMaxDownloads = result.nMaxDownloads;
+    return result.bOk;
   }
 
   internal static unsafe int CheckImageUploadsIdle(CSLMessageBoxWithCallbackData* pCallbackData)
@@ -1184,6 +1308,48 @@ internal partial class Module1
     else
     {
       DisplaySearchReplaceDone(g_pIADisplay, bOK);
+    }
+  }
+
+  /// <summary>
+  /// Opens the search-and-replace dialog for the host (after WPFPageHost.Create: the dialog places
+  /// itself by the main view). It is kept in the host's slot (+4) while open (+8); find next,
+  /// replace and replace all go to the host with the texts of the dialog, and its closing ends
+  /// the search through SetSearchReplaceResult, OK when a replace ran.
+  /// </summary>
+  internal static unsafe void ShowSearchReplaceDialog(SearchReplaceWpfHost* host, SearchReplaceWpf* self, sbyte* szLocalizedVarName, sbyte* szSearchFor)
+  {
+    JaldaVo.SearchReplaceDlg dialog = new JaldaVo.SearchReplaceDlg();
+    StoreDialogInHandle(AllocateNullHandle((HandleSlot*)((nint)host + 4)), dialog);
+    dialog.InitDescriptorFields(new string(szLocalizedVarName), new string(szSearchFor));
+    nint hostPtr = (nint)host;
+    bool bReplaced = false;
+    dialog.m_pSearchReplaceCallback = new JaldaVo.SearchReplaceDlg.SearchReplaceCallback((nAction, pData) =>
+    {
+      bReplaced |= nAction == (int)JaldaVo.SearchReplaceDlg.SearchReplaceAction.eReplace || nAction == (int)JaldaVo.SearchReplaceDlg.SearchReplaceAction.eReplaceAll;
+      OnSearchReplaceAction((SearchReplaceWpfHost*)hostPtr, (SearchReplaceWpf*)(nint)pData, nAction, bReplaced);
+    });
+    dialog.m_pCallbackData = (long)(nint)self;
+    dialog.DoShowDialog();
+    *(sbyte*)((nint)host + 8) = 1;
+    *(sbyte*)((nint)host + 9) = 0;
+  }
+
+  internal static unsafe void OnSearchReplaceAction(SearchReplaceWpfHost* host, SearchReplaceWpf* self, int nAction, bool bReplaced)
+  {
+    if (nAction == (int)JaldaVo.SearchReplaceDlg.SearchReplaceAction.eCloseDlg)
+    {
+      SetSearchReplaceResult(self, bReplaced);
+      ReleaseDialogHandle((HandleSlot*)((nint)host + 4));
+      *(sbyte*)((nint)host + 8) = 0;
+    }
+    else
+    {
+      JaldaVo.SearchReplaceDlg.SearchReplaceCallbackData data = ResolveSearchDialog((HandleSlot*)((nint)host + 4)).m_CallbackData;
+      fixed (char* szSearch = data.m_sSearch, szReplace = data.m_sReplace)
+      {
+        SearchReplaceAction(self, nAction, szSearch, szReplace);
+      }
     }
   }
 

@@ -38,6 +38,54 @@ internal static partial class Module1
         }
     }
 
+    /// <summary>
+    /// Creates the watermark editor in the dialog's SLWPFWatermarkDlgHost (+168): a WaterMark in a
+    /// child window of the dialog's window (+32), its slot at +40 of the host; its actions go to
+    /// the host.
+    /// </summary>
+    internal static unsafe HWND__* CreateWatermarkHost(SLWatermarkDlg* dialog)
+    {
+        SLWPFWatermarkDlgHost* host = (SLWPFWatermarkDlgHost*)((byte*)dialog + 168);
+        JaldaVo.WaterMark waterMark = new JaldaVo.WaterMark();
+        SetWaterMark(AllocWaterMarkHandle((WaterMarkHandle*)((byte*)host + 40)), waterMark);
+        return CreateDlgHostWindow((SLWPFDlgHost*)host, *(HWND__**)((byte*)dialog + 32), waterMark, waterMark.actH);
+    }
+
+    /// <summary>
+    /// The native image container of the host's WaterMark; null while there is none.
+    /// </summary>
+    internal static unsafe CContainer* GetWatermarkWrapper(SLWPFWatermarkDlgHost* b)
+    {
+        if (*(int*)((byte*)b + 40) == 0)
+        {
+            return null;
+        }
+        return (CContainer*)GetWaterMark((WaterMarkHandle*)((byte*)b + 40)).GetImageContainer();
+    }
+
+    /// <summary>
+    /// pSettings: the names of the settings, one a line.
+    /// </summary>
+    internal static unsafe void FillWatermarkSettingsList(SLWPFWatermarkDlgHost* b, char* pSettings, sbyte* strParms)
+    {
+        GetWaterMark((WaterMarkHandle*)((byte*)b + 40)).FillSettingsList((IntPtr)pSettings, new string(strParms));
+    }
+
+    internal static unsafe void EnableWatermarkPrevNext(SLWPFWatermarkDlgHost* b, [MarshalAs(UnmanagedType.U1)] bool bPrev, [MarshalAs(UnmanagedType.U1)] bool bNext)
+    {
+        GetWaterMark((WaterMarkHandle*)((byte*)b + 40)).EnablePrevNext(bPrev, bNext);
+    }
+
+    internal static unsafe void LoadWatermarkConfigFile(SLWPFWatermarkDlgHost* b, sbyte* strFileName)
+    {
+        GetWaterMark((WaterMarkHandle*)((byte*)b + 40)).LoadConfigFile(new string(strFileName));
+    }
+
+    internal static unsafe void GetWatermarkCurrentName(SLWPFWatermarkDlgHost* b, RefCounted* strName)
+    {
+        FillHostString(strName, GetWaterMark((WaterMarkHandle*)((byte*)b + 40)).GetCurrentName());
+    }
+
     internal static unsafe CRuntimeClass* GetRuntimeClass()
     {
         return GetWatermarkDlgRuntimeClass();

@@ -7,8 +7,8 @@
 // - TestUserPrivilege and IsFeatureAllowed answer "not allowed" unless the caller has set
 //   UserPrivileges or AllowedFeatures itself;
 // - the host functions that the bridge's own callbacks call and no declaration of the host names
-//   (FtpUploadProgress, WebViewCallback) keep each call as a line in HostCalls and write it to the
-//   TraceLog, as PerformAction does.
+//   (FtpUploadProgress, WebViewCallback, SearchReplaceAction, SLExportAction) keep each call as a
+//   line in HostCalls and write it to the TraceLog, as PerformAction does.
 using System.Collections.Generic;
 using JaldaVo;
 
@@ -57,6 +57,16 @@ internal static partial class Module1
         RecordHostCall($"WebViewCallback {(long)host} {new string(szFunction)} ({new string(szParam)})");
     }
 
+    internal static unsafe void SearchReplaceAction(SearchReplaceWpf* searchReplace, int nAction, char* szSearch, char* szReplace)
+    {
+        RecordHostCall($"SearchReplaceAction {(long)searchReplace} {nAction} ({new string(szSearch)}) ({new string(szReplace)})");
+    }
+
+    internal static unsafe void SLExportAction(SLExportWpf* export, int nAction)
+    {
+        RecordHostCall($"SLExportAction {(long)export} {nAction}");
+    }
+
     internal static unsafe void PerformCommand(SLActionPerformCommandM* b, SLCommandArgs args)
     {
     }
@@ -96,7 +106,6 @@ internal static partial class Module1
     internal static unsafe AFX_MSGMAP* GetWatermarkDlgThisMessageMap() => null;
     internal static unsafe AFX_MSGMAP* GetEditThisMessageMap() => null;
 
-    internal static unsafe CContainer* GetWatermarkWrapper(SLWPFWatermarkDlgHost* host) => null;
     internal static unsafe void SetWrapperXmlData(CContainer* wrapper, char* szXMLConfigStream, sbyte* strXMLDir, bool bDefaultEmpty) { }
     internal static unsafe void ParseWatermarkVariables(SLExportManaged* export, tagBITMAPINFOHEADER** ppImage, sbyte* szWatermarkBasePath, sbyte* szWatermarkSetting, SLWatermarkParseVariablesCallbackData* pData) { }
     internal static unsafe void FinishPendingImageRelease(SLExportWpf* export) { }

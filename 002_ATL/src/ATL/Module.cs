@@ -174,6 +174,50 @@ internal partial class Module1
         return (HWND__*)(new System.Windows.Interop.WindowInteropHelper((System.Windows.Window)((GCHandle)handlePtr).Target)).Handle.ToPointer();
     }
 
+    /// <summary>
+    /// Opens the export dialog modally over the host's window: each of its actions goes to the host
+    /// with the SLExportWpf, and while it is open its GCHandle is at +5932 (TickSLExport,
+    /// GetSLExportWindowHandle). The answer tells whether it was closed with OK.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool ShowSLExportDialog(SLExportWpf* export, HWND__* hWndOwner)
+    {
+        JaldaVo.SLExport dialog = new JaldaVo.SLExport();
+        dialog.m_pExportCallback = new JaldaVo.SLExport.SLExportCallback(OnSLExportAction);
+        dialog.m_pCallbackData = (long)(nint)export;
+        *(int*)((byte*)export + 5932) = ((IntPtr)GCHandle.Alloc(dialog)).ToInt32();
+        new System.Windows.Interop.WindowInteropHelper(dialog).Owner = (IntPtr)hWndOwner;
+        bool bOK = dialog.ShowDialog() == true;
+        ((GCHandle)new IntPtr(*(int*)((byte*)export + 5932))).Free();
+        *(int*)((byte*)export + 5932) = 0;
+        return bOK;
+    }
+
+    internal unsafe static void OnSLExportAction(int nAction, long pData)
+    {
+        SLExportAction((SLExportWpf*)(nint)pData, nAction);
+    }
+
+    internal unsafe static void SetSLExportWatermark(SLExportWpf* export, sbyte* szWatermark)
+    {
+        uint handleValue = (uint)(*(int*)((byte*)export + 5932));
+        if (handleValue != 0U)
+        {
+            IntPtr handlePtr = new IntPtr(handleValue);
+            ((JaldaVo.SLExport)((GCHandle)handlePtr).Target).SetWatermark(new string(szWatermark));
+        }
+    }
+
+    internal unsafe static void SetSLExportTextFilter(SLExportWpf* export, sbyte* szTextFilter)
+    {
+        uint handleValue = (uint)(*(int*)((byte*)export + 5932));
+        if (handleValue != 0U)
+        {
+            IntPtr handlePtr = new IntPtr(handleValue);
+            ((JaldaVo.SLExport)((GCHandle)handlePtr).Target).SetTextFilter(new string(szTextFilter));
+        }
+    }
+
     internal unsafe static void ReleaseAllPendingImages(SLExportWpf* export)
     {
         // Walks the singly linked pending list; each node's next pointer is at offset 0 and its
