@@ -22,8 +22,15 @@ namespace JaldaVo
         [System.Runtime.InteropServices.ComVisible(true)]
         public async void Call(string jsonObj)
         {
-            var obj = Newtonsoft.Json.JsonConvert.DeserializeObject<object>(jsonObj);
-            await mcBrowse.DoCaller((dynamic)obj);
+            try
+            {
+                var obj = Newtonsoft.Json.JsonConvert.DeserializeObject<object>(jsonObj);
+                await mcBrowse.DoCaller((dynamic)obj);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
         }
 
         [System.Runtime.InteropServices.ComVisible(true)]
