@@ -44,7 +44,10 @@ namespace JaldaVo
                 // The overlay is created only once; later loads reuse it, reset its bounds and
                 // show it again.
                 if (wndLayer == null)
+                {
                     wndLayer = new Window();
+                    wndLayer.Closed += (layer, args) => wndLayer = null;
+                }
 
                 root = FindLogicalParentOf<Window>(this);
                 wndLayer.Top = 10;
@@ -75,7 +78,7 @@ namespace JaldaVo
             if (msg == WM_MOVING)
             {
                 root = FindLogicalParentOf<Window>(this);
-                if (root != null)
+                if (root != null && wndLayer != null)
                 {
                     // The overlay sits 20 units below the host's top edge and flush with its left
                     // edge.
