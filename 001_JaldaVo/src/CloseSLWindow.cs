@@ -23,20 +23,22 @@ namespace JaldaVo
         }
 
         /// <summary>
-        /// Anchor is taken relative to this window, so each move shifts the window by the pointer's
-        /// delta.
+        /// Anchor is taken in the window's own Left/Top coordinate space, so each move shifts the
+        /// window by the pointer's delta.
         /// </summary>
         private void MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             isInDrag = true;
-            anchorPoint = e.GetPosition(this);
+            Point startPosition = e.GetPosition(this);
+            anchorPoint = new Point(Left + startPosition.X, Top + startPosition.Y);
         }
 
         private void MouseMove(object sender, MouseEventArgs e)
         {
             if (isInDrag)
             {
-                currentPoint = e.GetPosition(this);
+                Point position = e.GetPosition(this);
+                currentPoint = new Point(Left + position.X, Top + position.Y);
                 // Example: anchor X 50, pointer now at X 58, so Left grows by 8.
                 Left = Left + currentPoint.X - anchorPoint.X;
                 Top = Top + currentPoint.Y - anchorPoint.Y;
