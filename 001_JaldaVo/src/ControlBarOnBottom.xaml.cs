@@ -611,8 +611,9 @@ namespace JaldaVo
             Settings.ColourSet = Settings.InitCol;
             Titles.IsChecked = Settings.ShowDescritorsName;
             // The field is replaced rather than edited, so the DataContext set in the constructor
-            // and its two-way bindings still point at the previous object.
+            // is pointed at the new object as well.
             Settings = SettingsSave.Clone() as IASettingsData;
+            IASettings.DataContext = Settings;
             UpdateSettings();
 
             OnPopupCloseClick(sender, e);
@@ -702,6 +703,10 @@ namespace JaldaVo
         }
         private void comboTextSize_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (e.AddedItems.Count == 0)
+            {
+                return;
+            }
             String strS = (e.AddedItems[0] as ComboBoxItem).Content.ToString();
             // The item content is the point size and is stored tenfold, so choosing 12 stores 120.
             // The conversion expects the content to be an integer string.
