@@ -232,13 +232,13 @@ namespace JaldaVo
                                     ColorUnion dwTo = new ColorUnion();
                                     dwTo.ColorUnionValue = Convert.ToInt32(GetValueFromValArray("FillColorTo", paramAndValues));
                                     ColorUnion dwMid = new ColorUnion();
-                                    // The middle stop starts at FillColorTo and adds half the
-                                    // channel difference. For red with From 200 and To 100 this
-                                    // gives 100 + 50 = 150.
+                                    // The middle stop starts at FillColorTo, and each channel is
+                                    // the smaller value plus half the channel difference. For red
+                                    // with From 200 and To 100 this gives 100 + 50 = 150.
                                     dwMid.ColorUnionValue = dwMid.ColorUnionValue = Convert.ToInt32(GetValueFromValArray("FillColorTo", paramAndValues));
-                                    dwMid.m_ucRed += CalcMidColorValue(dwFrom.m_ucRed, dwTo.m_ucRed);
-                                    dwMid.m_ucGreen += CalcMidColorValue(dwFrom.m_ucGreen, dwTo.m_ucGreen);
-                                    dwMid.m_ucBlue += CalcMidColorValue(dwFrom.m_ucBlue, dwTo.m_ucBlue);
+                                    dwMid.m_ucRed = Convert.ToByte(Math.Min(dwFrom.m_ucRed, dwTo.m_ucRed) + CalcMidColorValue(dwFrom.m_ucRed, dwTo.m_ucRed));
+                                    dwMid.m_ucGreen = Convert.ToByte(Math.Min(dwFrom.m_ucGreen, dwTo.m_ucGreen) + CalcMidColorValue(dwFrom.m_ucGreen, dwTo.m_ucGreen));
+                                    dwMid.m_ucBlue = Convert.ToByte(Math.Min(dwFrom.m_ucBlue, dwTo.m_ucBlue) + CalcMidColorValue(dwFrom.m_ucBlue, dwTo.m_ucBlue));
                                     LinearGradientBrush aBrush = new LinearGradientBrush();
 
                                     // The gradient runs vertically, from top to bottom, through
