@@ -130,6 +130,7 @@ namespace JaldaVo
                 if ((m_strLocMsgIfEmpty != null)&&(m_strLocMsgIfEmpty.Length > 0))
                 {
                     string strMsg = (TranslationManager.Instance.Translate(m_strLocMsgIfEmpty)).ToString();
+                    SLMsgBox.Show(strMsg, "", 0, null);
                     bOk = false;
                 }
             }
