@@ -1250,7 +1250,7 @@ namespace JaldaVo
                         while (FindSettingsInList(sNew, ref nSortIndexBefore) > -1)
                         {
                             nCount++;
-                            sNew = string.Format(m_parms.SettingsNeedSave + "({0})", nCount);
+                            sNew = m_parms.SettingsNeedSave + string.Format("({0})", nCount);
                         }
 
 
