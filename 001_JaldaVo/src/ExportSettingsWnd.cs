@@ -62,6 +62,7 @@ namespace JaldaVo
             catch(Exception ex)
             {
                 // This exception will occur of you re-open the window again after the first close
+                return false;
             }
             
             // Reports whether the user confirmed, read from the hosted control after the dialog
