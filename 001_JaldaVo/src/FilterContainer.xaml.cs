@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -11,6 +12,32 @@ namespace JaldaVo
 	/// </summary>
 	public partial class FilterContainer : UserControl
 	{
+		private static readonly List<WeakReference> instances = new List<WeakReference>();
+
+		static FilterContainer()
+		{
+			EventManager.RegisterClassHandler(typeof(ScrollViewer), ScrollViewer.ScrollChangedEvent,
+				new ScrollChangedEventHandler(OnAnyScroll));
+		}
+
+		private static void OnAnyScroll(object sender, ScrollChangedEventArgs e)
+		{
+			var live = new List<FilterContainer>();
+			lock (instances)
+			{
+				instances.RemoveAll(w => !(w.Target is FilterContainer));
+				foreach (var w in instances)
+				{
+					var c = w.Target as FilterContainer;
+					if (c != null) live.Add(c);
+				}
+			}
+			foreach (var c in live)
+			{
+				c.ScrollHandler(sender, e);
+			}
+		}
+
 		public FilterContainer()
 		{
 			// The handler is registered for every ScrollViewer class-wide, so scrolling any
@@ -19,8 +46,10 @@ namespace JaldaVo
 			this.InitializeComponent();
 
 			// scroll
-			EventManager.RegisterClassHandler(typeof(ScrollViewer), ScrollViewer.ScrollChangedEvent, 
-				new ScrollChangedEventHandler(ScrollHandler));
+			lock (instances)
+			{
+				instances.Add(new WeakReference(this));
+			}
 		}
 
 		public void Add(IntPtr wnd, int Panel)
@@ -38,7 +67,10 @@ namespace JaldaVo
 		{
 			// Bounds are computed in root-visual coordinates; the same transform is applied to
 			// each FilterWindow so the two rectangles can be compared directly.
-			var root = PresentationSource.FromVisual(this).RootVisual;
+			var source = PresentationSource.FromVisual(this);
+			if (source == null || source.RootVisual == null)
+				return;
+			var root = source.RootVisual;
 			var controlSize = new Point(this.RenderSize.Width, this.RenderSize.Height);
 			var controlOffset = new Point(this.Padding.Left, this.Padding.Right);
 			Rect controlBounds = this.TransformToAncestor(root).TransformBounds(
