@@ -139,7 +139,10 @@ namespace JaldaVo
         // clip a part of the edit-filter window - out of client area
         public void ClipWnd(Rect rc, ScrollViewer Container)
         {
-            var root = PresentationSource.FromVisual(this).RootVisual;
+            var source = PresentationSource.FromVisual(this);
+            if (source == null || source.RootVisual == null)
+                return;
+            var root = source.RootVisual;
             var controlSize = new Point(this.FilterWndHolder.RenderSize.Width, this.FilterWndHolder.RenderSize.Height);
             var controlOffset = new Point(this.FilterWndHolder.Padding.Left, this.FilterWndHolder.Padding.Right);
             Rect controlBounds = this.TransformToAncestor(root).TransformBounds(
@@ -169,24 +172,27 @@ namespace JaldaVo
 
                 hRgn = CreateRectRgn(ConvI(rcIn.X), ConvI(rcIn.Y), ConvI(rcIn.X + rcIn.Width), ConvI(rcIn.Y + rcIn.Height));
             }
-            // When both edges overflow, this region replaces the one built above and the earlier
-            // region handle is not released.
+            // When both edges overflow, this region keeps the top cut and replaces the one built
+            // above, whose handle is released.
             if (controlBounds.Bottom > rc.Bottom)
             {
                 rcIn.X = 0;
-                rcIn.Y = 0;
+                rcIn.Y = hRgn != IntPtr.Zero ? rcIn.Y : 0;
                 rcIn.Width = this.FilterWndHolder.ActualWidth;
-                rcIn.Height = Math.Max((controlBounds.Bottom - rc.Bottom), 0);
+                rcIn.Height = Math.Max(this.FilterWndHolder.ActualHeight - (controlBounds.Bottom - rc.Bottom) - rcIn.Y, 0);
 
+                if (hRgn != IntPtr.Zero)
+                {
+                    DeleteObject(hRgn);
+                }
                 hRgn = CreateRectRgn(ConvI(rcIn.X), ConvI(rcIn.Y), ConvI(rcIn.X + rcIn.Width), ConvI(rcIn.Y + rcIn.Height));
             }
 
             this.FilterName.Text = string.Format("{0} , {1}", rcIn.Left, controlOffset.Y);
 
             // A zero handle removes any region, showing the whole window again; after a successful
-            // call the system owns the region, so DeleteObject is only for cleanup.
-            SetWindowRgn(this._FilterWnd, hRgn, false);
-            if (hRgn != IntPtr.Zero)
+            // call the system owns the region, so DeleteObject is only for a failed call.
+            if (SetWindowRgn(this._FilterWnd, hRgn, false) == 0 && hRgn != IntPtr.Zero)
             {
                 DeleteObject(hRgn);
             }
