@@ -66,6 +66,20 @@ namespace JaldaVo.Tests
             ftp.CloseConnection();
         }
 
+        [Fact]
+        public void Listing_without_a_server_reply_is_no_success()
+        {
+            SLFtpConnectionSSL ftp = new SLFtpConnectionSSL();
+            int nStatus = 0;
+            string sDesc = "", sData = "";
+            // Nothing listens on port 1 of this machine.
+            Assert.False(ftp.GetFtpConnection("ftp://127.0.0.1/", "user", Secure("pw"), 1, true, ref nStatus, ref sDesc));
+
+            Assert.False(ftp.ListDirectory("pub", ref sData, ref nStatus, ref sDesc));
+            Assert.False(ftp.DirectoryIsEmpty("pub", ref nStatus, ref sDesc));
+            Assert.False(ftp.GetDirectoryList("pub", ref sData, ref nStatus, ref sDesc));
+        }
+
         [FtpsFact]
         public void Wrong_password_gives_false_and_the_servers_code()
         {

@@ -635,8 +635,7 @@ namespace FtpPublishing
             try
             {
                 FtpWebRequest ftpRequest = GetWebRequest(WebRequestMethods.Ftp.ListDirectory, sFilePath);
-                GetFtpResponse(ftpRequest, ref sData, ref nStatusCode, ref sStatusDescription);
-                if (nStatusCode < 500)
+                if (GetFtpResponse(ftpRequest, ref sData, ref nStatusCode, ref sStatusDescription) && nStatusCode < 500)
                 {
                     bSuccess = true;
                 }
@@ -671,6 +670,7 @@ namespace FtpPublishing
             string sSep = "";
             DateTime tm1 = DateTime.Now;
             double nTimeoutRemainValMs = 1;
+            int nTimeoutOrig = m_nTimeout;
             foreach (string s in sPathDirs)
             {
                 sCreatedParentDir += sSep;
@@ -679,7 +679,7 @@ namespace FtpPublishing
                 sSep = "/";
                 // Timeout comparison...
                 TimeSpan tmSpan = DateTime.Now - tm1;
-                nTimeoutRemainValMs = (m_nTimeout - tmSpan.TotalMilliseconds);
+                nTimeoutRemainValMs = (nTimeoutOrig - tmSpan.TotalMilliseconds);
                 if (nTimeoutRemainValMs < 1)
                 {
                     blCreated = false;
@@ -687,6 +687,7 @@ namespace FtpPublishing
                 }
                 m_nTimeout = (int)nTimeoutRemainValMs;
             }
+            m_nTimeout = nTimeoutOrig;
 
             if (!blCreated)
             {
@@ -759,8 +760,7 @@ namespace FtpPublishing
             try
             {
                 FtpWebRequest ftpRequest = GetWebRequest(WebRequestMethods.Ftp.ListDirectory, sFilePath);
-                GetFtpResponse(ftpRequest, ref sData, ref nStatusCode, ref sStatusDescription);
-                if (nStatusCode < 500)
+                if (GetFtpResponse(ftpRequest, ref sData, ref nStatusCode, ref sStatusDescription) && nStatusCode < 500)
                 {
                     bSuccess = true;
                 }
