@@ -127,9 +127,17 @@ namespace JaldaVo
                             Variables = new DataTable();
                             cmd.CommandText = "Select * from Variables";
                             adap.SelectCommand = cmd;
-                            conn.Open();
-                            adap.Fill(ds, 0, 0, "Result");
-                            conn.Close();
+                            try
+                            {
+                                conn.Open();
+                                adap.Fill(ds, 0, 0, "Result");
+                                conn.Close();
+                            }
+                            catch
+                            {
+                                Variables = null;
+                                throw;
+                            }
                             Variables = ds.Tables["Result"];
                         } // Using 
                     } // Using Adapter
@@ -157,9 +165,17 @@ namespace JaldaVo
                     {
                         cmd.CommandText = string.Format("Select * from Img where [$id$] in ({0})", sIds.TrimEnd(','));
                         adap.SelectCommand = cmd;
-                        conn.Open();
-                        adap.Fill(ds, 0, 0, "Result");
-                        conn.Close();
+                        try
+                        {
+                            conn.Open();
+                            adap.Fill(ds, 0, 0, "Result");
+                            conn.Close();
+                        }
+                        catch
+                        {
+                            Imgs = null;
+                            throw;
+                        }
                         Imgs.Merge(ds.Tables["Result"]);
                     }
                 }
@@ -316,9 +332,8 @@ namespace JaldaVo
             string pattern = Regex.Escape("%%") + @"(.*?)%%";
             foreach (Match mtch in Regex.Matches(text, pattern))
             {
-                // Substring(0, 6) throws when a match is shorter than six characters, as with an
-                // empty "%%%%".
-                if (mtch.Value.Substring(0, 6) == "%%LOC(")
+                // Matches shorter than six characters, as with an empty "%%%%", are not LOC fields.
+                if (mtch.Value.StartsWith("%%LOC("))
                 {
                     // Strips the prefix and trailing '%' and ')' characters, so "%%LOC(Title)%%"
                     // yields "Title".
