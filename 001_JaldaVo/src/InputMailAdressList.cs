@@ -101,7 +101,7 @@ namespace JaldaVo
          {
             // Starts the search up to 5 characters before the old start, because text typed in
             // front of it shifts it right, and separators may sit just before it.
-            nPosNextMail = sAllAdresses.IndexOf(iNex._sMailAdress, Math.Max(iNex._nFromPos - 5, 0)); //include possible separator
+            nPosNextMail = sAllAdresses.IndexOf(iNex._sMailAdress, Math.Min(Math.Max(iNex._nFromPos - 5, 0), sAllAdresses.Length)); //include possible separator
          }
          string sActMailAdr = sAllAdresses;
          _lstInputMailAdresses.Clear();

@@ -55,5 +55,16 @@ namespace JaldaVo.Tests
 
             Assert.Equal("ben@@example.net", list.GetFirstInvalidAdr()._sMailAdress);
         }
+
+        [Fact]
+        public void InputMailAdressList_parses_text_cut_short_before_a_later_address()
+        {
+            InputMailAdressList list = new InputMailAdressList();
+            list.UpdateMailAdressList("anna@example.org; ben@example.net", -1);
+            // Everything after "an" is replaced by "x"; the old address at 18 lies past the new end.
+            list.UpdateMailAdressList("anx", 2);
+
+            Assert.Equal("anx", list.GetMailAdrFromPos(0)._sMailAdress);
+        }
     }
 }
