@@ -52,7 +52,7 @@ namespace JaldaVo
 						{
 							if (!string.IsNullOrEmpty(DropDirectory))
 							{
-								t.PathFrom = DropDirectory + t.Name;
+								t.PathFrom = DropDirectory + "\\" + t.Name;
 							}
 							list.Add(t);
 						}
@@ -75,14 +75,14 @@ namespace JaldaVo
 			InitMC();
 			Task.Run(async delegate
 			{
-				Thread.CurrentThread.Name = string.Format("MCUploadTask_{0}", _ThreadsCalled++);
+				if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = string.Format("MCUploadTask_{0}", _ThreadsCalled++);
 				int idleRounds = 0;
 				bool keepTracking = true;
 				// Progress reporter: posts "done of total" about once a second until the upload
 				// loop clears keepTracking or the token is cancelled.
 				Task task = Task.Run(async delegate
 				{
-					Thread.CurrentThread.Name = string.Format("InfoThread_{0}", _ThreadsCalled++);
+					if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = string.Format("InfoThread_{0}", _ThreadsCalled++);
 					while (keepTracking)
 					{
 						try
@@ -322,7 +322,7 @@ namespace JaldaVo
 									CancellationToken tokenFilterItems = IsVisualizeForAImgestoken.Token;
 									Task task2 = Task.Run(async delegate
 									{
-										Thread.CurrentThread.Name = string.Format("MakeItemsVisibleThread_{0}", _ThreadsCalled++);
+										if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = string.Format("MakeItemsVisibleThread_{0}", _ThreadsCalled++);
 										while (!tokenFilterItems.IsCancellationRequested)
 										{
 											Make100Visible();
@@ -411,7 +411,7 @@ namespace JaldaVo
 				{
 					await Task.Run(delegate()
 					{
-						Thread.CurrentThread.Name = string.Format("MCDropThread_{0}", _ThreadsCalled++);
+						if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = string.Format("MCDropThread_{0}", _ThreadsCalled++);
 						bool flag2 = false;
 						try
 						{
@@ -441,7 +441,7 @@ namespace JaldaVo
 													{ 
 														showTransferIco();
 													}));
-												Thread.CurrentThread.Name = string.Format("MCDropTransferThread_{0}", _ThreadsCalled++);
+												if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = string.Format("MCDropTransferThread_{0}", _ThreadsCalled++);
 												string[] filesDropped = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop);
 												string[] filesToReceive = new string[0];
 												filesToReceive = new DirectoryInfo(DropDirectory)
