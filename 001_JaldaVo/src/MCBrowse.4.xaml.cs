@@ -39,7 +39,10 @@ namespace JaldaVo
 							}
 						}
 					}
-					List<MCBrowse.ImgesToTransfer> list = (from q in this.ud.sp.ImgesToTransferList
+					List<MCBrowse.ImgesToTransfer> list;
+					lock (this.ud.sp.RenderLocker)
+					{
+					list = (from q in this.ud.sp.ImgesToTransferList
 														   where q.Status == MCBrowse.TransStatus.ToAllocate || q.Status == MCBrowse.TransStatus.ToPrepare
 														   select q).Take(8).ToList<MCBrowse.ImgesToTransfer>();
 					// The cursor walks the list one index per pass; the item it lands on only
@@ -62,6 +65,7 @@ namespace JaldaVo
 						// The cursor is moved past the found item, so the next pass resumes
 						// scanning after it instead of at the start.
 						num = this.ud.sp.ImgesToTransferList.IndexOf(imgesToTransfer) + 1;
+					}
 					}
 					if (imgesToTransfer == null)
 					{
