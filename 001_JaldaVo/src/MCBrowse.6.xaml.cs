@@ -82,10 +82,10 @@ namespace JaldaVo
                     else
                         sou = ss.ImageUrl;
 
-                    // This strips a drive prefix, so "E:\a\b.jpg" becomes "\a\b.jpg" and resolves
-                    // against the root of the current drive.
+                    // A path with a drive prefix, such as "E:\a\b.jpg", is normalised and keeps
+                    // its own drive.
                     if (!string.IsNullOrEmpty(sou) && sou.Length > 2 && sou[1] == ':')
-                        sou = sou.Substring(2);
+                        sou = Path.GetFullPath(sou);
 
                     // ImageUrl needs at least two backslash-separated segments, because the parent
                     // folder at nums - 1 is read below.
@@ -131,6 +131,7 @@ namespace JaldaVo
 
                         await CopyFileUNCAsync(sou, SourcePath + FileName);
                         /*Process Img to Other servers*/
+                        Directory.CreateDirectory(DestPath + @"\" + FolderName);
                         await Task.Run(() => { File.Copy(SourcePath + FileName, DestPath + @"\" + FolderName + @"\" + FileName, true); });
 
                         // The service is asked once per image ID for every file that was copied.
