@@ -46,10 +46,15 @@ namespace JaldaVo
                 if(cancellationTokenSource != null && cancellationTokenSource.IsCancellationRequested.Equals(false))
                 {
                     cancellationTokenSource.Cancel();
-                    // This delay only ends through cancellation of the old token, which throws an
-                    // OperationCanceledException out of this method, so the lines after it do not
-                    // run on that path.
-                    await Task.Delay(Timeout.Infinite,cancellationTokenSource.Token);
+                    // This delay only ends through cancellation of the old token. The resulting
+                    // OperationCanceledException is caught so the drop goes on with a new token.
+                    try
+                    {
+                        await Task.Delay(Timeout.Infinite,cancellationTokenSource.Token);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
                 }
                 cancellationTokenSource = new CancellationTokenSource();
             }
@@ -81,9 +86,9 @@ namespace JaldaVo
 
                 Interlocked.Increment(ref usingResource);
                 int basepos = receivedData1.IndexOf("StudioLine:", lastpos);
-                // Searching from lastpos + 1 skips the marker found at basepos, so posOrig is the
+                // Searching from basepos + 1 skips the marker found at basepos, so posOrig is the
                 // start of the next segment or -1 when this is the last one.
-                int posOrig = receivedData1.IndexOf("StudioLine:", lastpos + 1);
+                int posOrig = receivedData1.IndexOf("StudioLine:", basepos + 1);
                 lastpos = posOrig;
                 if (receivedData1.IndexOf("StudioLine:") > -1)
                 {
@@ -349,6 +354,8 @@ namespace JaldaVo
                         CancellationToken xtoken = (CancellationToken)arg;
                         if (RawViewer.AvaloniaRuntime != null)
                         {
+                            lock (RenderLocker)
+                            {
                             foreach (var entry in ImgesToTransferList)
                             {
                                 try
@@ -360,6 +367,7 @@ namespace JaldaVo
                                 {
                                     WriteLog($"Unable to create Image thumbnail from DNG! ID: {entry.ID}");
                                 }
+                            }
                             }
                         }
                     };
@@ -437,6 +445,8 @@ namespace JaldaVo
                     var token = cancellationTokenSource.Token;
                     RenderTask = Task.Run(() =>
                     {
+                        lock (RenderLocker)
+                        {
                         foreach (var entry in ImgesToTransferList)
                         {
                             try
@@ -449,6 +459,7 @@ namespace JaldaVo
                             {
                                 WriteLog($"Unable to create Image thumbnail from DNG! ID: {entry.ID}");
                             }
+                        }
                         }
                         this.Dispatcher.Invoke(() =>
                         {
@@ -488,7 +499,7 @@ namespace JaldaVo
                 string result1 = await AllocateImages(_UploadKey, toAllocate, cancellationTokenSource.Token);
                 // An "Error" result is retried up to 5 more times, 200 ms apart. If all of them
                 // fail, the whole queue is dropped and the method returns. A retry that succeeds
-                // only leaves the loop; the reply is not parsed on that path.
+                // leaves the loop and its reply is then parsed like a first success.
                 if (result1.StartsWith("Error"))
                 {
                     int i1 = 5;
@@ -505,10 +516,11 @@ namespace JaldaVo
                     if (i1 == 0)
                     {
                         ImgesToTransferList.Clear();
+                        Interlocked.Decrement(ref usingResource);
                         return 0;
                     }
                 }
-                else
+                if (!result1.StartsWith("Error"))
                 {
                     dynamic receivedData2 = JsonConvert.DeserializeObject<object>(result1);
                     TryLock saveLock = new TryLock(RenderLocker);
