@@ -354,11 +354,10 @@ namespace JaldaVo
                         // below.
                         new Task(() => progressTracker(fs, item, ref keepTracking, ref fsOffs, fi.Length)).Start();
 
-                        // The chunk is marked last as soon as a full buffer would reach past the
-                        // file end. When the length is an exact multiple of 3 MB, the final full
-                        // chunk is not marked last, and one more pass maps a zero-length view at
-                        // the end.
-                        if (fsOffs + bufflen > fi.Length)
+                        // The chunk is marked last as soon as a full buffer would reach or pass
+                        // the file end. When the length is an exact multiple of 3 MB, the final
+                        // full chunk is marked last.
+                        if (fsOffs + bufflen >= fi.Length)
                         {
                             last = true;
                             bContinue = false;
@@ -368,7 +367,7 @@ namespace JaldaVo
                         // handler can place the bytes. Param is appended unchanged and already
                         // begins with "&param=".
                         string io = await Upload(string.Format("{0}SLHttpUploadHandler.ashx?file={1}&offset={2}&first={3}&last={4}{5}",
-                            new Uri(Url.Scheme + "://" + Url.Authority + "/"), FileName, fsOffs, first, last, Param),
+                            new Uri(Url.Scheme + "://" + Url.Authority + "/"), Uri.EscapeDataString(FileName), fsOffs, first, last, Param),
                             fs, FileName, item.ID.ToString(), fsOffs, token);
                         // Only the first request of a file is sent with first=True.
                         first = false;
@@ -437,9 +436,13 @@ namespace JaldaVo
             {
                 WriteLog("Error during UploadFile: " + m.Message + " " + m.StackTrace);
                 SLMsgBox.Show("Unexpected Error on Transfering File!\n" + m.Message, "", 0, null);
+                item.Status = TransStatus.HasToRetry;
+                item.RetrysCount++;
+                ToRefresh = true;
+                return false;
             }
-            // True is also returned when an exception was caught above. Callers only get false
-            // from a rejected final reply.
+            // False is returned from a rejected final reply or when an exception was caught
+            // above.
             return true;
         }
 
@@ -605,8 +608,8 @@ namespace JaldaVo
 
         public void SelectImage(string ID)
         {
-            // Before the browser core exists, the ID is only stored. InitializeAsync later passes
-            // it on through Navigate.
+            // Before the browser core exists, the ID is only stored. After InitializeAsync
+            // navigates, NavigationCompleted selects it once the page is loaded.
             if (webView2.CoreWebView2 != null)
                 webView2.CoreWebView2.ExecuteScriptAsync("SearchImageAndShow(" + ID + ")");
             else
@@ -646,7 +649,6 @@ namespace JaldaVo
             BridgeAddRemoteObject bd = new BridgeAddRemoteObject();
             bd.mcBrowse = this;
             webView2.CoreWebView2.AddHostObjectToScript("bridge", bd);
-            Navigate(Url, _cmd);
 
         }
 
