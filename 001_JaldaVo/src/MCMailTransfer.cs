@@ -102,7 +102,17 @@ namespace JaldaVo
         {
             if (_trans != null)
             {
-                _trans.Close();
+                try
+                {
+                    if (_trans.State == CommunicationState.Faulted)
+                        _trans.Abort();
+                    else
+                        _trans.Close();
+                }
+                catch (Exception)
+                {
+                    _trans.Abort();
+                }
                 _trans = null;
             }
         }
