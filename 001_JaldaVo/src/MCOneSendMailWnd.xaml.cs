@@ -260,6 +260,7 @@ namespace JaldaVo
                 _result.sMailBackground = m_cmbBackgrounds.SelectedItem != null && m_cmbBackgrounds.SelectedIndex > 0 ? 
                     ((ComboBoxItem)m_cmbBackgrounds.SelectedItem).Content.ToString() : "";
                 _result.sMailPwd = "";
+                _result.bMailEncryptFiles = false;
                 
                 if (string.IsNullOrEmpty(MailPassword.Text) == false)
                 {
