@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
 using JaldaVo;
 using Xunit;
 
@@ -65,6 +68,36 @@ namespace JaldaVo.Tests
             list.UpdateMailAdressList("anx", 2);
 
             Assert.Equal("anx", list.GetMailAdrFromPos(0)._sMailAdress);
+        }
+
+        [Fact]
+        public void EncodeMCOneFile_pads_a_file_that_fills_the_last_buffer_exactly()
+        {
+            byte[] iv = new byte[16];
+            byte[] pass = System.Text.Encoding.Unicode.GetBytes("secret");
+            // With the 16 IV bytes in front, the data fills the 4 MiB buffer exactly.
+            byte[] data = new byte[4 * 1024 * 1024 - iv.Length];
+            string src = Path.GetTempFileName();
+            string dst = src + ".out";
+            try
+            {
+                File.WriteAllBytes(src, data);
+                string sError = "";
+                Assert.True(new MCUtils().EncodeMCOneFile(src, dst, Convert.ToBase64String(pass), Convert.ToBase64String(iv), ref sError), sError);
+
+                byte[] cipher = File.ReadAllBytes(dst);
+                using (Aes aes = Aes.Create())
+                using (SHA256 sha = SHA256.Create())
+                {
+                    byte[] plain = aes.CreateDecryptor(sha.ComputeHash(pass), iv).TransformFinalBlock(cipher, 0, cipher.Length);
+                    Assert.Equal(iv.Concat(data), plain);
+                }
+            }
+            finally
+            {
+                File.Delete(src);
+                File.Delete(dst);
+            }
         }
     }
 }
