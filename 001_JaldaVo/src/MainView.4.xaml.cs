@@ -209,14 +209,13 @@ namespace JaldaVo
                     _TextEdit.SetFont(fontXml);
 
                     // A font that is not in the list yet is appended, followed by a "-FONT-"
-                    // entry, and then index 0 is selected. Index 0 only matches the new font when
-                    // the list was empty before; otherwise it selects whatever item is first.
+                    // entry, and then the newly appended font is selected.
                     int _index = FindFontInList(_TextEdit.Name);
                     if (_index < 0)
                     {
-                        AddFontToList(ref comboTextFont, _TextEdit.Name);
+                        _index = AddFontToList(ref comboTextFont, _TextEdit.Name);
                         AddFontToList(ref comboTextFont, "-FONT-");
-                        comboTextFont.SelectedIndex = 0;
+                        comboTextFont.SelectedIndex = _index;
                     }
                     else
                     {
