@@ -117,7 +117,6 @@ public partial class MainView : UserControl, IComponentConnector {
 		case WM_SIZING:
 			break;
 		case WM_MOVING: 
-			System.Media.SystemSounds.Beep.Play();
 			break;
 		default:
 			break;
