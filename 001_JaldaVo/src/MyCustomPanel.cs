@@ -40,9 +40,9 @@ namespace JaldaVo
                 // The flag set here is read by ArrangeOverride, so arrange depends on this measure
                 // pass having run first.
                 _wrap = true;
-                desiredSize.Height = this.Children[0].RenderSize.Height + this.Children[1].RenderSize.Height;
-                desiredSize.Width = System.Math.Max(this.Children[0].RenderSize.Width,
-                    this.Children[1].RenderSize.Width);
+                desiredSize.Height = this.Children[0].DesiredSize.Height + this.Children[1].DesiredSize.Height;
+                desiredSize.Width = System.Math.Max(this.Children[0].DesiredSize.Width,
+                    this.Children[1].DesiredSize.Width);
             }
             return desiredSize;
         }
@@ -50,13 +50,14 @@ namespace JaldaVo
 
         protected override Size ArrangeOverride(Size finalSize)
         {
+            if (this.Children.Count < 2) return base.ArrangeOverride(finalSize);
             if (_wrap)
             {
                 // When wrapped, the first child spans the full width, and the second starts at the
-                // first child's rendered height.
-                this.Children[0].Arrange(new Rect(0, 0, finalSize.Width, this.Children[0].RenderSize.Height));
-                this.Children[1].Arrange(new Rect(finalSize.Width - this.Children[1].DesiredSize.Width, this.Children[0].RenderSize.Height,
-                        this.Children[1].DesiredSize.Width, System.Math.Max(1, finalSize.Height - this.Children[0].RenderSize.Height)));
+                // first child's desired height.
+                this.Children[0].Arrange(new Rect(0, 0, finalSize.Width, this.Children[0].DesiredSize.Height));
+                this.Children[1].Arrange(new Rect(finalSize.Width - this.Children[1].DesiredSize.Width, this.Children[0].DesiredSize.Height,
+                        this.Children[1].DesiredSize.Width, System.Math.Max(1, finalSize.Height - this.Children[0].DesiredSize.Height)));
 
             }
             else
