@@ -153,7 +153,8 @@ namespace JaldaVo
             dr["CheckedProperty"] = false;
             dr["ItemType"] = "Element";
             dr["ParentTable"] = ParentTable;
-            dr["ItemText"] = Name;
+            dr["ItemText"] = Text;
+            dr["YPos"] = YPos;
             dt.Rows.Add(dr);
 
         }
@@ -172,7 +173,7 @@ namespace JaldaVo
             {
                 try
                 {
-                    ds.Relations.Add(ParentTable + "Idx", ds.Tables[ParentTable].Columns["ID"], ds.Tables[Name].Columns["MasterID"]);
+                    ds.Relations.Add(ParentTable + "Idx", ds.Tables[ParentTable].Columns["ID"], ds.Tables[Name].Columns["MasterID"], false);
                 }
                 catch (Exception ex)
                 {
