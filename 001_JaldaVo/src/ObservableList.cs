@@ -75,11 +75,12 @@ namespace JaldaVo
             sync.AcquireWriterLock(Timeout.Infinite);
             try
             {
+                // Reports each item of the batch in its own Add event.
                 foreach (T item in list)
+                {
                     collection.Add(item);
-                // Reports the whole batch in one Add event with the list as the changed items and
-                // no starting index.
-                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, list));
+                    OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item));
+                }
             }
             finally
             {

@@ -25,6 +25,21 @@ namespace JaldaVo.Tests
         }
 
         [Fact]
+        public void AddRange_reports_each_item_in_its_own_event()
+        {
+            var list = new ObservableList<string> { "a" };
+            var events = new List<NotifyCollectionChangedEventArgs>();
+            list.CollectionChanged += (s, e) => events.Add(e);
+
+            list.AddRange(new List<string> { "b", "c" });
+
+            Assert.Equal(new[] { "a", "b", "c" }, list);
+            Assert.Equal(2, events.Count);
+            Assert.Equal("b", Assert.Single(events[0].NewItems));
+            Assert.Equal("c", Assert.Single(events[1].NewItems));
+        }
+
+        [Fact]
         public void RemoveAt_past_the_end_is_ignored_without_an_event()
         {
             var list = new ObservableList<int> { 1 };
