@@ -1,4 +1,5 @@
 using JaldaVo;
+using System;
 using System.Windows;
 
 namespace JaldaVo
@@ -24,8 +25,15 @@ namespace JaldaVo
             // must already be attached when this runs.
             var owner = Window.GetWindow(placementTarget);
 
-            owner.LocationChanged += ((a, b) => OnSizeLocationChanged());
-            _placementTarget.SizeChanged += ((a, b) => OnSizeLocationChanged());
+            EventHandler onLocationChanged = ((a, b) => OnSizeLocationChanged());
+            SizeChangedEventHandler onSizeChanged = ((a, b) => OnSizeLocationChanged());
+            owner.LocationChanged += onLocationChanged;
+            _placementTarget.SizeChanged += onSizeChanged;
+            Closed += ((a, b) =>
+            {
+                owner.LocationChanged -= onLocationChanged;
+                _placementTarget.SizeChanged -= onSizeChanged;
+            });
 
             // Owner can only be set and shown once the owning window is visible; otherwise showing
             // is deferred to its first visible change.
@@ -36,16 +44,20 @@ namespace JaldaVo
             }
             else
             {
-                // This handler is never removed, so each later hide-and-show of the owner runs
-                // Show again.
-                owner.IsVisibleChanged += ((a,b) =>
+                // This handler removes itself on the first visible change, or when this window
+                // closes first.
+                DependencyPropertyChangedEventHandler onVisibleChanged = null;
+                onVisibleChanged = ((a,b) =>
                 {
                     if (owner.IsVisible == true)
                     {
+                        owner.IsVisibleChanged -= onVisibleChanged;
                         Owner = owner;
                         Show();
                     }
                 });
+                owner.IsVisibleChanged += onVisibleChanged;
+                Closed += ((a, b) => owner.IsVisibleChanged -= onVisibleChanged);
             }
         }
 
@@ -56,6 +68,8 @@ namespace JaldaVo
         /// </summary>
         private void OnSizeLocationChanged()
         {
+            if (Owner == null)
+                return;
             var point = _placementTarget.TranslatePoint(new Point(0, 0), Owner);
             var size = new Point(_placementTarget.ActualWidth, _placementTarget.ActualHeight);
 
