@@ -86,6 +86,7 @@ namespace SLApp
             InfoDisplay.Visibility = Visibility.Hidden;
 
             // Reset
+            mediaPlayerIsPlaying = false;
             mePlayer.Source = null;
             mePlayer.LayoutTransform = Transform.Identity;
 
@@ -252,7 +253,7 @@ namespace SLApp
 
         private void Media_Opened(object sender, RoutedEventArgs e)
         {
-            // mediaPlayerIsPlaying is only ever set to true, in the branch that starts playback.
+            // mediaPlayerIsPlaying is set to true in the branch that starts playback and cleared by PlayMovie.
             // Once that has happened, later opens skip both auto-play and the conversion check.
             if (!mediaPlayerIsPlaying)
             {
