@@ -2137,7 +2137,7 @@ namespace JaldaVo
             if (sVar != m_CallbackData.m_strFilename && m_cmbFilename.SelectedIndex > -1)
                 sVar = m_cmbFilename.SelectedValue.ToString();
 
-            int nIndex = sVar.IndexOf(SLLocalizer.GetLocalized("SAVEPIX_IMAGEEXPORT_HEAD"));
+            int nIndex = sVar.IndexOf(SLLocalizer.GetLocalized("EXPORT_PLACEHOLDER_NUMBER"));
             if (nIndex < 0)
                 nIndex = sVar.IndexOf("{number}");
 
