@@ -280,6 +280,9 @@ namespace JaldaVo
                 case MB_YESNO:
                     YesNoBtns.Visibility = Visibility.Visible;
                     break;
+                default:
+                    OkBtns.Visibility = Visibility.Visible;
+                    break;
             }
 
             // Get the buttons from visible panel
