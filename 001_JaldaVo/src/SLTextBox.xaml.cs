@@ -72,7 +72,6 @@ namespace JaldaVo
 
                 MenuItem menuToggleCase = new MenuItem();
                 menuToggleCase.Header = SLLocalizer.GetLocalized("COMMON_TOGGLECASE");  // The menu item header
-                menuToggleCase.Click += new RoutedEventHandler(OnToggleCase);
                 menuToggleCase.Command = cmdToggleCase;
                 menuToggleCase.CommandTarget = this;
                 menuToggleCase.InputBindings.Add(new InputBinding(cmdToggleCase, keyToggle));
