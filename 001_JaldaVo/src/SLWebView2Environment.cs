@@ -21,13 +21,15 @@ namespace JaldaVo
 
         private static FileStream? _fsCacheLockFile = null;
 
+        private static Task<Microsoft.Web.WebView2.Core.CoreWebView2Environment>? _tPendingCreate = null;
+
         //--------------------------------------------------------------------------
         // Function Name: GetWebView2Environment
         // Namespace :    JaldaVo
         //--------------------------------------------------------------------------
         public static async Task<Microsoft.Web.WebView2.Core.CoreWebView2Environment> GetWebView2Environment(string sWebViewLanguage)
         {
-            if (_CoreWebView2Environment == null)
+            if (_CoreWebView2Environment == null && _tPendingCreate == null)
             {
                 _sInitError = null;
                 try
@@ -58,8 +60,26 @@ namespace JaldaVo
                         v.Language = _sWebViewLanguage;
                     }
 
-                    _CoreWebView2Environment = await Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(null, pathCacheRoot, v);
+                    _tPendingCreate = Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(null, pathCacheRoot, v);
+                    _CoreWebView2Environment = await _tPendingCreate;
                     ++_sEnvironmentUsed;
+                }
+                catch(System.Exception ex)
+                {
+                    _sInitError = ex.Message;
+                }
+                finally
+                {
+                    _tPendingCreate = null;
+                }
+            }
+            else if (_CoreWebView2Environment == null && _tPendingCreate != null)
+            {
+                try
+                {
+                    var env = await _tPendingCreate;
+                    ++_sEnvironmentUsed;
+                    return env;
                 }
                 catch(System.Exception ex)
                 {
