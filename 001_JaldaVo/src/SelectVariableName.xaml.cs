@@ -55,6 +55,13 @@ namespace JaldaVo
             {
 
             }
+            finally
+            {
+                if (rs.State == (int)ADODB.ObjectStateEnum.adStateOpen)
+                    rs.Close();
+                if (conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
+                    conn.Close();
+            }
         }
         
     }

@@ -7,6 +7,8 @@ namespace ADODB
     {
         internal OleDbConnection OleDb;
 
+        public int State { get { return OleDb != null && OleDb.State == System.Data.ConnectionState.Open ? (int)ObjectStateEnum.adStateOpen : (int)ObjectStateEnum.adStateClosed; } }
+
         public void Open(string ConnectionString = "", string UserID = "", string Password = "", int Options = -1)
         {
             OleDb = new OleDbConnection(ConnectionString);

@@ -1,6 +1,12 @@
 // Stands in for the ADODB enums the callers use, with ADO's values.
 namespace ADODB
 {
+    public enum ObjectStateEnum
+    {
+        adStateClosed = 0,
+        adStateOpen = 1
+    }
+
     public enum CursorTypeEnum
     {
         adOpenUnspecified = -1,

@@ -18,6 +18,7 @@ namespace ADODB
         public LockTypeEnum LockType { get; set; }
         public object ActiveConnection { get; set; }
         public Fields Fields { get; private set; }
+        public int State { get; private set; }
 
         public Recordset()
         {
@@ -44,6 +45,7 @@ namespace ADODB
         {
             _rows = new List<object[]>();
             _position = 0;
+            State = (int)ObjectStateEnum.adStateClosed;
         }
 
         public void MoveFirst()
@@ -116,6 +118,7 @@ namespace ADODB
                 }
                 reader.Close();
                 recordsAffected = reader.RecordsAffected;
+                State = (int)ObjectStateEnum.adStateOpen;
             }
         }
     }
