@@ -116,13 +116,17 @@ namespace JaldaVo
             }
             ADODB.Connection Conn = new ADODB.ConnectionClass();
             Conn.Open(ConnectionString, "", "", -1);
+            ADODB.Recordset rs = null;
+            try
+            {
 
             // Example filter for typeExif (2) in the default branch: Type=2, 258, 514, 770, 4098,
             // 4354, 4610 or 4866.
             String strSql1 = String.Format("SELECT *  from Variables WHERE {0} ORDER BY OrderInDspl", CreateBitwiseSelectionByVartypeForSQL((int)type));
             object result;
-            ADODB.Recordset rs = Conn.Execute(strSql1, out result, -1);
-            rs.MoveFirst();
+            rs = Conn.Execute(strSql1, out result, -1);
+            if (!rs.EOF)
+                rs.MoveFirst();
 
             while (!rs.EOF)
             {
@@ -147,8 +151,19 @@ namespace JaldaVo
 
                 rs.MoveNext();
             }
-            rs.Close();
-            Conn.Close();
+            }
+            finally
+            {
+                try
+                {
+                    if (rs != null)
+                        rs.Close();
+                }
+                finally
+                {
+                    Conn.Close();
+                }
+            }
             return Ret;
         }
 
