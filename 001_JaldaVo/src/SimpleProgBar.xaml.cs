@@ -25,10 +25,11 @@ namespace JaldaVo
             Bar.Height = 15.0f;
             ProgressPanel.Children.Add(Bar);
 
-            // The window can be dragged by pressing anywhere in it.
+            // The window can be dragged by pressing the left button anywhere in it.
             this.MouseDown += delegate
             {
-                this.DragMove();
+                if (System.Windows.Input.Mouse.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
+                    this.DragMove();
             };
         }
     }
