@@ -200,7 +200,7 @@ namespace StudioLineDB
                         destinationConnection.Open();
 
                         SqlBulkCopy bulkCopy = new SqlBulkCopy(destinationConnection);
-                        bulkCopy.DestinationTableName = _sSearchResultTempTable;
+                        bulkCopy.DestinationTableName = bTempTable ? _sSearchResultTempTable : _sSearchResultTable;
 
                         System.Data.DataTable table = new System.Data.DataTable();
                         table.Columns.Add("ImageID");
@@ -324,7 +324,10 @@ namespace StudioLineDB
                         Recordset rset = null;
                         object aField = null;
                         rset = _conn.Execute(sSQLCmd, out aField, -1);
-                        rset.MoveFirst();
+                        if (!rset.EOF)
+                        {
+                            rset.MoveFirst();
+                        }
                         while (!rset.EOF)
                         {
                             // A NULL or non-numeric value in column nColImageID throws before
@@ -339,7 +342,10 @@ namespace StudioLineDB
 
                         destinationConnection.Close();
                     }
-                    CloseConnection();
+                    if (!_bIsSQLServer)
+                    {
+                        CloseConnection();
+                    }
 
                     return true;
                 }
@@ -366,7 +372,10 @@ namespace StudioLineDB
                 Recordset rs1 = null;
                 object a0 = null;
                 rs1 = _conn.Execute(sSQLCmd, out a0, -1);
-                rs1.MoveFirst();
+                if (!rs1.EOF)
+                {
+                    rs1.MoveFirst();
+                }
                 while (!rs1.EOF)
                 {
                     // A NULL or non-numeric value throws and ends the copy with false. Rows added
