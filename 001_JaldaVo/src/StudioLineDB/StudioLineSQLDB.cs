@@ -1437,8 +1437,8 @@ namespace StudioLineDB
         private static int BulkCopyAccessToSQLServer(CommandType commandType, string sql, string destinationTable, string srcDB, string destDB)
 
         {
-            // Result is the number of rows read from Access. It is returned even when the bulk
-            // write fails, because the write error is only shown in a message box.
+            // Result is the number of rows read from Access. It is zero when the bulk write
+            // fails, and the write error is shown in a message box.
             int Result = 0;
             using (DataTable destinationData = new DataTable())
             {
@@ -1482,6 +1482,7 @@ namespace StudioLineDB
                             }
                             catch (Exception ex)
                             {
+                                Result = 0;
                                 JaldaVo.SLMsgBox.Show(ex.Message);
                             }
                         }
