@@ -267,7 +267,7 @@ namespace JaldaVo
 				{
 					string sMailContact = item.GetMailContact();
 					string sMailAdress = "";
-					if (_contacts.GetMailAdrFromContact(sMailContact, out sMailAdress))
+					if ((_contacts != null) && _contacts.GetMailAdrFromContact(sMailContact, out sMailAdress))
 					{
 						bCanDelete = true;
 					}
@@ -955,6 +955,10 @@ namespace JaldaVo
 						// run SearchContacts again before this one returns; the earlier
 						// _sLastSearched check only drops exact repeats.
 						List<string> lstOnlineContacts = await _trans.GetContactAutocomplete(_sUserToken, sSearch);
+						if (sSearch != _sLastSearched)
+						{
+							return;
+						}
 						if (lstFoundContacts == null)
 						{
 							lstFoundContacts = lstOnlineContacts;
