@@ -728,7 +728,10 @@ namespace JaldaVo
 
         public bool Remove()
         {
-            return RemoveElement("", true);
+            if (_settingsNode == null || _settingsNode.ParentNode == null) return false;
+            _settingsNode.ParentNode.RemoveChild(_settingsNode);
+            WriteSettings(true);
+            return true;
         }
 
         public string GetString(string sAttribute, string sDefaultValue = "")
