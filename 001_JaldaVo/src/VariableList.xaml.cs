@@ -127,7 +127,7 @@ namespace JaldaVo
 
                         pass = DateTime.Now - st;
                         Trace.WriteLine(string.Format("Before Searching {0}", pass.Milliseconds));
-                        string[] collRanges = seperator.Split(new char[] { ';' });
+                        string[] collRanges = seperator.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                         Query[] qRanges = new Query[collRanges.Length];
                         QRange[] qRanges2 = new QRange[collRanges.Length];
                         int c = 0;
