@@ -401,14 +401,14 @@ namespace JaldaVo
                     {
                         this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send, new System.Threading.SendOrPostCallback(delegate
                         {
-                            BitmapSource bmp = (BitmapSource)e.Result;
+                            BitmapSource bmp = (e.Error == null) ? (BitmapSource)e.Result : null;
                             // The rotation transform is decided only on the first frame shown and
                             // is then kept for all later frames.
                             if (Frame.Source == null)
                             {
                                 if (_nVideoRotation == 90 || _nVideoRotation == 270)
                                 {
-                                    if (bmp.Width > bmp.Height)
+                                    if (bmp != null && bmp.Width > bmp.Height)
                                     {
                                         TransformGroup _transformGroup = new TransformGroup();
                                         RotateTransform _rotateTransform = new RotateTransform();
@@ -463,14 +463,14 @@ namespace JaldaVo
                     System.IO.File.Delete(outp); //If file, exists and delete it and convert it again
                 MediaFile outputFile = new MediaFile { Filename = outp };
                 // en-US formatting keeps the decimal point in the seek time. With -ss before -i,
-                // FFmpeg seeks the input. The start is rounded to ms, but the length to whole
-                // seconds: playTime 7400 gives "-t 7".
+                // FFmpeg seeks the input. The start and the length are both rounded to ms:
+                // playTime 7400 gives "-t 7.4".
                 string sCmdLine = string.Format(new System.Globalization.CultureInfo("en-US"),
                     @"-ss {2} -i ""{0}"" -vcodec libx264 -pix_fmt yuv420p -t {3} ""{1}""",
                     inputFile.Filename,
                     outputFile.Filename, 
                     Math.Round(startPos / 1000, 3), 
-                    Math.Round(playTime / 1000));
+                    Math.Round(playTime / 1000, 3));
                 _videoCutterEngine.CustomCommand(sCmdLine);
 
                 // Cancel sets _dStartPos to -1 while encoding runs. In that case the settings and
