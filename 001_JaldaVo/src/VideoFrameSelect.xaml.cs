@@ -264,6 +264,7 @@ namespace JaldaVo
                         }
                         catch (Exception ex)
                         {
+                            _worker = null;
                             StudioLineCallbacks.CallFunc("WriteToLog", "Got an Exception during reading a Videframe: " + ex.Message + "\n" + ex.StackTrace);
 
                         }
