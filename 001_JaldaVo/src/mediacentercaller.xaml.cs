@@ -539,7 +539,10 @@ namespace JaldaVo
             {
                 // The client is closed in every case once it has been created, including after a
                 // failed call.
-                clientFT.Close();
+                if (clientFT.State == System.ServiceModel.CommunicationState.Faulted)
+                    clientFT.Abort();
+                else
+                    clientFT.Close();
             }
 
 
@@ -778,7 +781,7 @@ namespace JaldaVo
                 ADODB.Recordset rs = ExecuteQuery(iConn, "SELECT [$id$],XCrop,YCrop,FileSize,Modified,FilterUpdated from Img WHERE GUID=?", SLGUID);
                 rs.MoveFirst();
                 ret.lImageID = Convert.ToInt64(rs.Fields[0].Value);
-                item.SLimgId = item.SLimgId;
+                item.SLimgId = ret.lImageID;
                 // The stored date separators at positions 4 and 7 are replaced with '/', turning
                 // "yyyy-MM-dd..." into "yyyy/MM/dd..." so that en-US parsing reads year, month and
                 // day in order.
@@ -1064,15 +1067,15 @@ namespace JaldaVo
                 }
 
                 nTraceID = 4;
-                // SLImgID is still 0 when CheckVariablesAndGetSLId returned null or found no
+                // SLImgID is 0 or below when CheckVariablesAndGetSLId returned null or found no
                 // ImgRec. In that case the sync stops, and a server "deleted" reply also drops the
                 // media center ID from the local image.
-                if (SLImgID == 0)
+                if (SLImgID <= 0)
                 {
                     // image was delted in MC, get info
                     if (sErrInfo == "deleted")
                     {
-                        SLSetImageVars slsetImageVars = new SLSetImageVars(SLSetImageVars.SLSetImageVarsRequest.IMAGEINFO_REMOVEMCID, item.SLimgId, item.MCImageID.ToString());
+                        SLSetImageVars slsetImageVars = new SLSetImageVars(SLSetImageVars.SLSetImageVarsRequest.IMAGEINFO_REMOVEMCID, SLImageID, item.MCImageID.ToString());
                         SLCommandArgs slargs = new SLCommandArgs(SLRoutedEventCommands.SetImageVars, slsetImageVars) as SLCommandArgs;
                         if (!bUseLocalHost)
                         {
@@ -1307,6 +1310,10 @@ namespace JaldaVo
                     catch (System.Exception e1)
                     {
                         TraceLog.Trace2Log("File Sync error:\n" + e1.Message + e1.StackTrace);
+                    }
+                    finally
+                    {
+                        CompleteProgressCall();
                     }
                 });
 
