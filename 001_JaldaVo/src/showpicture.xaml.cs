@@ -417,7 +417,7 @@ namespace JaldaVo
             ProgressInfo progresInfo = new ProgressInfo();
             progresInfo.ImageID = lda.ImageID;
             progresInfo._SrcUnfiltered = HandleParmeter(lda.FilterParam, lda.FileName, lda.SizeTarget);
-            progresInfo._SrcUnfiltered.Freeze();
+            progresInfo._SrcUnfiltered?.Freeze();
             args.Result = progresInfo;
         }
         void lf(object s, RunWorkerCompletedEventArgs args)
@@ -456,6 +456,7 @@ namespace JaldaVo
 			if (_SrcUnfiltered is null)
 			{
 				ShowDocument(_strFileName, "");
+				return;
 			}
 			_SrcUnfiltered = progInfo._SrcUnfiltered;
 
@@ -502,7 +503,8 @@ namespace JaldaVo
             progressInfo.ImageID = lda.ImageID;
 
 			progressInfo._SrcUnfiltered = HandleParmeter(lda.FilterParam, lda.FileName, lda.SizeTarget);
-			progressInfo._SrcScaled = ResizeBitmap(progressInfo._SrcUnfiltered, _OrigWidth, _OrigHeight);
+			if (!(progressInfo._SrcUnfiltered is null))
+				progressInfo._SrcScaled = ResizeBitmap(progressInfo._SrcUnfiltered, _OrigWidth, _OrigHeight);
 
 			Dispatcher.Invoke(del, progressInfo);
 		}
@@ -2456,7 +2458,7 @@ namespace JaldaVo
 							else
 								FixedRatioOn = false;
 						}
-						if (t.Trim().StartsWith("FixRatio"))
+						else if (t.Trim().StartsWith("FixRatio"))
 							_FixedRatio = Convert.ToDouble(GetVal(t), cult);
 						
 					}
@@ -2758,6 +2760,7 @@ namespace JaldaVo
 								bitmapImage.Rotation = Rot;
 								bitmapImage.EndInit();
 								bitmapImage.Freeze();
+								src = bitmapImage;
 								nH = src.PixelHeight;
 								nW = src.PixelWidth;
 							}
