@@ -461,7 +461,8 @@ namespace JaldaVo
                     {
                         // Only attributes that differ from the current object are sent.
                         if (a.Name != "Type" && a.Name != "Name"
-                            && ConfigData.Document.DocumentElement.Attributes[a.Name].Value != a.Value 
+                            && (ConfigData.Document.DocumentElement.Attributes[a.Name] == null
+                                || ConfigData.Document.DocumentElement.Attributes[a.Name].Value != a.Value)
                             && a.Name != "Visibility")
                         {
                             setAttr = a.Name;
@@ -1200,6 +1201,8 @@ namespace JaldaVo
 
         private void wmListItem_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            if (CurrentlyMoved == null)
+                return;
             CurrentlyMoved.ReleaseMouseCapture();
             e.Handled = true;
             if (isdrag)
@@ -1723,7 +1726,7 @@ namespace JaldaVo
                 {
                     output.Load(_ConfigFile);
                 }
-                catch (Exception ex) { };
+                catch (Exception ex) { Trace.WriteLine(ex.Message); return; };
 
                 
 
@@ -1744,7 +1747,7 @@ namespace JaldaVo
                          && a.Name != "id" 
                          && a.Name != "X" && a.Name != "Y" && a.Name != "pX" && a.Name != "pY" && a.Name != "Width" && a.Name != "Height"
                          && a.Name != "CalcW" && a.Name != "CalcH" && a.Name != "ScaleFactor" && a.Name != "ScaleP" && a.Name != "Selected" && a.Name != "Angle="
-                         && a.Name != "Orientation" && a.Name != "Tiled" && a.Name != "Angle" && a.Name != "Spacing" && a.Name != "Source" && a.Name != "Src"
+                         && a.Name != "Orientation" && a.Name != "Tiled" && a.Name != "Angle" && a.Name != "Spacing" && a.Name != "Source" && a.Name != "Src" && a.Name != "src"
                          )
                     {
                         XmlNode n = output.CreateNode(XmlNodeType.Attribute, a.Name, a.NamespaceURI);
@@ -2094,7 +2097,7 @@ namespace JaldaVo
             actH.Perform("SaveWatermarkSettings", strNewSetting);
             if (!bNewSetting)
             {
-                if (strNewSetting != strCurSetting)
+                if (String.Compare(strNewSetting, strCurSetting, true) != 0)
                 {
                     int index = m_cmbSettings.Items.IndexOf(GetCurrentSettingName());
                     if (index > -1)
@@ -2146,6 +2149,12 @@ namespace JaldaVo
 
             // The files removed in this session are deleted only after SaveSettings has succeeded.
             // The files added in this session are kept, so their list is cleared.
+            // A save button that is still enabled means the settings were not saved, so the
+            // removed files are kept.
+            if (m_btnSaveSettings.IsEnabled)
+            {
+                m_lstDeleteOnOk.Clear();
+            }
             while (m_lstDeleteOnOk.Count > 0)
             {
                 string strDeleteFile = m_lstDeleteOnOk[0];
