@@ -1394,7 +1394,7 @@ namespace JaldaVo
                 _ServiceFunc(_ServiceFuncData, 1, "Indexer: BuildIndex Thread started");
             }
             System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.BelowNormal;
-            System.Threading.Thread.CurrentThread.Name = ("LuceneIndexThread");
+            if (System.Threading.Thread.CurrentThread.Name == null) System.Threading.Thread.CurrentThread.Name = ("LuceneIndexThread");
             System.Threading.Thread.Sleep(10000);
             while (!finished)
             {
