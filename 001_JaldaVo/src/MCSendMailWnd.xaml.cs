@@ -323,6 +323,7 @@ namespace JaldaVo
                 _result.sMailBackground = (m_cmbBackgrounds.SelectedItem != null && m_cmbBackgrounds.SelectedIndex > 0)
                     ? ((ComboBoxItem)m_cmbBackgrounds.SelectedItem).Content.ToString() : "";
                 _result.sMailPwd = "";
+                _result.bMailEncryptFiles = false;
                 if (!string.IsNullOrEmpty(MailPassword.Text))
                 {
                     _result.sMailPwd = ((m_radioPasswordProtectedLink.IsChecked == true) || (m_radioEncryptFiles.IsChecked == true)) ? MailPassword.Text : "";
