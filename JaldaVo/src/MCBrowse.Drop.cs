@@ -123,16 +123,16 @@ namespace JaldaVo
 						if (_trylock.HasLock && saveImgesToTransferList.Count() > 0)
 						{
 							imgesToTransferList = saveImgesToTransferList;
-							bool flag = false;
+							bool listLocked = false;
 							try
 							{
-								Monitor.Enter(imgesToTransferList, ref flag);
+								Monitor.Enter(imgesToTransferList, ref listLocked);
 								ImgesToTransferList.AddRange(saveImgesToTransferList);
 								saveImgesToTransferList.Clear();
 							}
 							finally
 							{
-								if (flag)
+								if (listLocked)
 								{
 									Monitor.Exit(imgesToTransferList);
 								}
@@ -173,10 +173,10 @@ namespace JaldaVo
 					{
 						await Task.Delay(1000);
 						object upload = UploadLocker;
-						bool flag2 = false;
+						bool uploadLocked = false;
 						try
 						{
-							Monitor.Enter(upload, ref flag2);
+							Monitor.Enter(upload, ref uploadLocked);
 							// Any item with a status of at least 1 and below TransferedAnOk counts
 							// as still in progress and resets the idle count.
 							if (ImgesToTransferList.Where((ImgesToTransfer q) => (int)q.Status >= 1 && q.Status < TransStatus.TransferedAnOk).Count() == 0)
@@ -190,7 +190,7 @@ namespace JaldaVo
 						}
 						finally
 						{
-							if (flag2)
+							if (uploadLocked)
 							{
 								Monitor.Exit(upload);
 							}
@@ -217,17 +217,17 @@ namespace JaldaVo
 							continue;
 						}
 						upload = UploadLocker;
-						flag2 = false;
+						uploadLocked = false;
 						try
 						{
-							Monitor.Enter(upload, ref flag2);
+							Monitor.Enter(upload, ref uploadLocked);
 							// The last item in the list supplies the MCDir that is reported as
 							// finished.
 							toDelete = ImgesToTransferList.LastOrDefault<ImgesToTransfer>();
 						}
 						finally
 						{
-							if (flag2)
+							if (uploadLocked)
 							{
 								Monitor.Exit(upload);
 							}
@@ -263,16 +263,16 @@ namespace JaldaVo
 							if (_trylock.HasLock && saveImgesToTransferList.Count() > 0)
 							{
 								imgesToTransferList2 = saveImgesToTransferList;
-								bool flag3 = false;
+								bool listLocked = false;
 								try
 								{
-									Monitor.Enter(imgesToTransferList2, ref flag3);
+									Monitor.Enter(imgesToTransferList2, ref listLocked);
 									ImgesToTransferList.AddRange(saveImgesToTransferList);
 									saveImgesToTransferList.Clear();
 								}
 								finally
 								{
-									if (flag3)
+									if (listLocked)
 									{
 										Monitor.Exit(imgesToTransferList2);
 									}
@@ -296,23 +296,23 @@ namespace JaldaVo
 							object upload;
 							q.TransferImageHost();
 							upload = UploadLocker;
-							bool flag5 = false;
+							bool uploadLocked = false;
 							try
 							{
-								Monitor.Enter(upload, ref flag5);
+								Monitor.Enter(upload, ref uploadLocked);
 							}
 							finally
 							{
-								if (flag5)
+								if (uploadLocked)
 								{
 									Monitor.Exit(upload);
 								}
 							}
 							upload = VisualizeImgesLocker;
-							flag5 = false;
+							uploadLocked = false;
 							try
 							{
-								Monitor.Enter(upload, ref flag5);
+								Monitor.Enter(upload, ref uploadLocked);
 								// The visibility refresher is started only once while
 								// IsVisualizeForAImgestoken is null. It calls Make100Visible every
 								// 3 seconds and clears FilterItems once its token is cancelled.
@@ -334,25 +334,25 @@ namespace JaldaVo
 							}
 							finally
 							{
-								if (flag5)
+								if (uploadLocked)
 								{
 									Monitor.Exit(upload);
 								}
 							}
 						});
 						object uploadLocker = UploadLocker;
-						bool flag6 = false;
+						bool uploadLocked = false;
 						List<ImgesToTransfer> second;
 						try
 						{
-							Monitor.Enter(uploadLocker, ref flag6);
+							Monitor.Enter(uploadLocker, ref uploadLocked);
 							// Items are retried only while RetrysCount is below 6, with up to 2
 							// retries running at once.
 							second = ImgesToTransferList.Where((ImgesToTransfer q) => q.Status == TransStatus.HasToRetry && q.RetrysCount < 6).Select(q => q).ToList<ImgesToTransfer>();
 						}
 						finally
 						{
-							if (flag6)
+							if (uploadLocked)
 							{
 								Monitor.Exit(uploadLocker);
 							}
@@ -366,14 +366,14 @@ namespace JaldaVo
 						{
 							object upload;
 							upload = UploadLocker;
-							bool flag7 = false;
+							bool uploadLocked = false;
 							try
 							{
-								Monitor.Enter(upload, ref flag7);
+								Monitor.Enter(upload, ref uploadLocked);
 							}
 							finally
 							{
-								if (flag7)
+								if (uploadLocked)
 								{
 									Monitor.Exit(upload);
 								}
@@ -412,7 +412,7 @@ namespace JaldaVo
 					await Task.Run(delegate()
 					{
 						if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = string.Format("MCDropThread_{0}", _ThreadsCalled++);
-						bool flag2 = false;
+						bool gotMutex = false;
 						try
 						{
 							if (_mutex == null)
@@ -422,12 +422,12 @@ namespace JaldaVo
 							// WaitOne(0) never blocks. The named mutex lets only one drop session
 							// run at a time for this entry assembly name, and later drops fall
 							// through to the errors form instead.
-							flag2 = _mutex.WaitOne(0);
+							gotMutex = _mutex.WaitOne(0);
 						}
 						catch (Exception)
 						{
 						}
-						if (flag2)
+						if (gotMutex)
 						{
 							// Each accepted drop gets its own new directory under the temp folder.
 							DropDirectory = GetTempDirectory() + "\\" + Guid.NewGuid().ToString();

@@ -41,16 +41,16 @@ namespace JaldaVo
             Failed
         }
 
-        /// <summary>Render state shared by the render loop (ci) and each preparation (PrepareImageState).</summary>
-        private sealed class bv
+        /// <summary>Render state shared by the render loop and each preparation (PrepareImageState).</summary>
+        private sealed class RenderState
         {
-            public MCBrowse sp;
-            public Action<ImgesToTransfer> ta;
+            public MCBrowse owner;
+            public Action<ImgesToTransfer> prepareImage;
         }
 
-        private sealed partial class ci
+        private sealed partial class RenderLoop
         {
-            public bv ud;
+            public RenderState state;
             public CancellationToken token;
         }
 
@@ -449,7 +449,7 @@ namespace JaldaVo
         #endregion
 
         /// <summary>
-        /// The upload task: renders the queued images (ci.RenderFiles) and uploads the prepared
+        /// The upload task: renders the queued images (RenderLoop.RenderFiles) and uploads the prepared
         /// ones, four at a time, retrying a failed one up to six times, until nothing is left in
         /// work or the token is cancelled.
         /// </summary>
@@ -463,9 +463,9 @@ namespace JaldaVo
                     var items = ImgesToTransferList.ToList();
                     if ((render == null || !render.IsAlive) && items.Any(q => q.Status == TransStatus.ToAllocate || q.Status == TransStatus.ToPrepare))
                     {
-                        var ud = new bv { sp = this };
-                        ud.ta = x => new PrepareImageState { x = x, uf = ud }.Run(token);
-                        render = new Thread(new ci { ud = ud, token = token }.RenderFiles) { IsBackground = true };
+                        var state = new RenderState { owner = this };
+                        state.prepareImage = x => new PrepareImageState { item = x, state = state }.Run(token);
+                        render = new Thread(new RenderLoop { state = state, token = token }.RenderFiles) { IsBackground = true };
                         render.Start();
                     }
                     var batch = items.Where(q => q.Status == TransStatus.ToTransfer || (q.Status == TransStatus.HasToRetry && q.RetrysCount < 6)).Take(4).ToList();

@@ -11,60 +11,60 @@ namespace JaldaVo
 {
 	public partial class MCBrowse : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
 	{
-		private sealed partial class ci
+		private sealed partial class RenderLoop
 		{
 			internal void RenderFiles()
 			{
 				System.Threading.Thread.CurrentThread.Name = string.Format("RenderFiles_{0}", MCBrowse._ThreadsCalled++);
-				int num = -1;
+				int cursor = -1;
 				for (; ; )
 				{
 					MCBrowse.ImgesToTransfer imgesToTransfer = null;
 					// If another thread holds RenderLocker, the merge is skipped for this pass;
 					// queued items are picked up on a later pass.
-					using (TryLock tryLock = new TryLock(this.ud.sp.RenderLocker))
+					using (TryLock tryLock = new TryLock(this.state.owner.RenderLocker))
 					{
 						if (tryLock.HasLock)
 						{
-							if (this.ud.sp.saveImgesToTransferList.Count<MCBrowse.ImgesToTransfer>() > 0)
+							if (this.state.owner.saveImgesToTransferList.Count<MCBrowse.ImgesToTransfer>() > 0)
 							{
-								var saveImgesToTransferList = this.ud.sp.saveImgesToTransferList;
+								var saveImgesToTransferList = this.state.owner.saveImgesToTransferList;
 								lock (saveImgesToTransferList)
 								{
 									// Items are moved under the list's lock so entries queued
 									// meanwhile are neither lost nor added twice.
-									this.ud.sp.ImgesToTransferList.AddRange(this.ud.sp.saveImgesToTransferList);
-									this.ud.sp.saveImgesToTransferList.Clear();
+									this.state.owner.ImgesToTransferList.AddRange(this.state.owner.saveImgesToTransferList);
+									this.state.owner.saveImgesToTransferList.Clear();
 								}
 							}
 						}
 					}
 					List<MCBrowse.ImgesToTransfer> list;
-					lock (this.ud.sp.RenderLocker)
+					lock (this.state.owner.RenderLocker)
 					{
-					list = (from q in this.ud.sp.ImgesToTransferList
+					list = (from q in this.state.owner.ImgesToTransferList
 														   where q.Status == MCBrowse.TransStatus.ToAllocate || q.Status == MCBrowse.TransStatus.ToPrepare
 														   select q).Take(8).ToList<MCBrowse.ImgesToTransfer>();
 					// The cursor walks the list one index per pass; the item it lands on only
 					// decides whether the loop goes on, while the work itself is the batch taken
 					// above.
-					if (num < this.ud.sp.ImgesToTransferList.Count - 1)
+					if (cursor < this.state.owner.ImgesToTransferList.Count - 1)
 					{
-						MCBrowse.ImgesToTransfer imgesToTransfer2 = this.ud.sp.ImgesToTransferList[num + 1];
-						if (imgesToTransfer2.Status == MCBrowse.TransStatus.ToAllocate || imgesToTransfer2.Status == MCBrowse.TransStatus.ToPrepare)
+						MCBrowse.ImgesToTransfer next = this.state.owner.ImgesToTransferList[cursor + 1];
+						if (next.Status == MCBrowse.TransStatus.ToAllocate || next.Status == MCBrowse.TransStatus.ToPrepare)
 						{
-							imgesToTransfer = imgesToTransfer2;
+							imgesToTransfer = next;
 						}
-						num++;
+						cursor++;
 					}
 					if (imgesToTransfer == null)
 					{
-						imgesToTransfer = (from q in this.ud.sp.ImgesToTransferList
+						imgesToTransfer = (from q in this.state.owner.ImgesToTransferList
 										   where q.Status == MCBrowse.TransStatus.ToAllocate || q.Status == MCBrowse.TransStatus.ToPrepare
 										   select q).FirstOrDefault<MCBrowse.ImgesToTransfer>();
 						// The cursor is moved past the found item, so the next pass resumes
 						// scanning after it instead of at the start.
-						num = this.ud.sp.ImgesToTransferList.IndexOf(imgesToTransfer) + 1;
+						cursor = this.state.owner.ImgesToTransferList.IndexOf(imgesToTransfer) + 1;
 					}
 					}
 					if (imgesToTransfer == null)
@@ -82,7 +82,7 @@ namespace JaldaVo
 					Parallel.ForEach<MCBrowse.ImgesToTransfer>(list, new ParallelOptions
 					{
 						MaxDegreeOfParallelism = 4
-					}, new System.Action<MCBrowse.ImgesToTransfer>(this.ud.ta));
+					}, new System.Action<MCBrowse.ImgesToTransfer>(this.state.prepareImage));
 				}
 			}
 		}
@@ -93,63 +93,63 @@ namespace JaldaVo
 			{
 				try
 				{
-					long id = this.x.ID;
-					string renderOptions = this.x.RenderOptions;
-					string text = this.uf.sp.PrepareImage(id, renderOptions);
+					long id = this.item.ID;
+					string renderOptions = this.item.RenderOptions;
+					string text = this.state.owner.PrepareImage(id, renderOptions);
 					if (text != null && text != "error")
 					{
 						MCBrowse.RenderFileRes renderFileRes = JsonConvert.DeserializeObject<MCBrowse.RenderFileRes>(text);
-						this.x.FileName = renderFileRes.FileName;
-						this.x.FileNameTmb = renderFileRes.FileName + ".tmp.jpg";
+						this.item.FileName = renderFileRes.FileName;
+						this.item.FileNameTmb = renderFileRes.FileName + ".tmp.jpg";
 						try
 						{
 							// Bundle files get no preview image.
-							if (Path.GetExtension(this.x.FileName).ToLower() != ".zipbundle")
+							if (Path.GetExtension(this.item.FileName).ToLower() != ".zipbundle")
 							{
-								new JaldaVo.Utils.ImageResizing(this.x.FileName).Resize(80, 0).Quality(70).Save(renderFileRes.FileName + ".tmp.jpg", true);
+								new JaldaVo.Utils.ImageResizing(this.item.FileName).Resize(80, 0).Quality(70).Save(renderFileRes.FileName + ".tmp.jpg", true);
 							}
 						}
 						catch (Exception ex)
 						{
 							// A missing preview is not fatal: the item keeps its rendered file and
 							// is only logged.
-							this.x.FileNameTmb = null;
-							this.uf.sp.WriteLog(string.Format("No Thumbnail for {0} available, {1}", this.x.ID, ex.Message));
+							this.item.FileNameTmb = null;
+							this.state.owner.WriteLog(string.Format("No Thumbnail for {0} available, {1}", this.item.ID, ex.Message));
 						}
-						this.x.FileSize = new System.IO.FileInfo(renderFileRes.FileName).Length;
-						if (!string.IsNullOrEmpty(this.x.FileName))
+						this.item.FileSize = new System.IO.FileInfo(renderFileRes.FileName).Length;
+						if (!string.IsNullOrEmpty(this.item.FileName))
 						{
 							// An item queued for allocation stops at Prepared; any other item goes
 							// straight to ToTransfer.
-							if (this.x.Status == MCBrowse.TransStatus.ToAllocate)
+							if (this.item.Status == MCBrowse.TransStatus.ToAllocate)
 							{
-								this.x.Status = MCBrowse.TransStatus.Prepared;
+								this.item.Status = MCBrowse.TransStatus.Prepared;
 							}
 							else
 							{
-								this.x.Status = MCBrowse.TransStatus.ToTransfer;
+								this.item.Status = MCBrowse.TransStatus.ToTransfer;
 							}
 						}
 						else
 						{
-							this.x.Status = MCBrowse.TransStatus.Failed;
+							this.item.Status = MCBrowse.TransStatus.Failed;
 						}
 					}
 					else
 					{
-						this.x.Status = MCBrowse.TransStatus.Failed;
+						this.item.Status = MCBrowse.TransStatus.Failed;
 					}
 				}
 				catch (Exception)
 				{
-					this.uf.sp.WriteLog(string.Format("Error in Rendering File {0}", this.x.ID));
-					this.x.Status = MCBrowse.TransStatus.Failed;
+					this.state.owner.WriteLog(string.Format("Error in Rendering File {0}", this.item.ID));
+					this.item.Status = MCBrowse.TransStatus.Failed;
 				}
 			}
 
-			public MCBrowse.ImgesToTransfer x;
+			public MCBrowse.ImgesToTransfer item;
 
-			public MCBrowse.bv uf;
+			public MCBrowse.RenderState state;
 		}
 
 		private sealed class ImageMatcher
