@@ -7,7 +7,7 @@ internal partial class DBGetItemsIntern
     /// Releases the OleDb objects: an open transaction is committed when it was marked for commit
     /// and rolled back otherwise, then the connection is closed.
     /// </summary>
-    private void dtg()
+    private void ReleaseDbObjects()
     {
         if (_trans != null)
         {

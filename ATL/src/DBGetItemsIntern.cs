@@ -24,7 +24,7 @@ internal partial class DBGetItemsIntern : IDisposable
         // Cleanup runs only on an explicit Dispose call, never on a finalizer path.
         if (disposing)
         {
-            dtg();
+            ReleaseDbObjects();
         }
     }
 

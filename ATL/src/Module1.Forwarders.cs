@@ -128,10 +128,10 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void FillHostString(RefCounted* strValue, string sValue)
     {
-        // The ANSI copy only lives until FreeHGlobal, so ddg must copy the text into strValue
+        // The ANSI copy only lives until FreeHGlobal, so AssignHostString must copy the text into strValue
         // rather than keep pDst.
         sbyte* pDst = (sbyte*) (void*) (nint) Marshal.StringToHGlobalAnsi(sValue);
-        Module1.ddg(strValue, pDst);
+        Module1.AssignHostString(strValue, pDst);
         Marshal.FreeHGlobal((IntPtr) (void*) pDst);
     }
 
@@ -565,12 +565,12 @@ internal partial class Module1
 
     internal static void UpdatePageModifiedIcon([MarshalAs(UnmanagedType.U1)] bool bModified)
     {
-        // The last value sent is cached in aaf, so the icon is only updated when the state
+        // The last value sent is cached in s_bPageModifiedShown, so the icon is only updated when the state
         // actually changes.
-        if (Module1.aaf == bModified)
+        if (Module1.s_bPageModifiedShown == bModified)
             return;
         WPFPageHost.hostedPage.mc.SetPageModifiedIcon(bModified);
-        Module1.aaf = bModified;
+        Module1.s_bPageModifiedShown = bModified;
     }
 
     internal static unsafe void SetRedoToolTip(sbyte* Tip)
@@ -652,7 +652,7 @@ internal partial class Module1
 
     internal static unsafe void OpenNativeFile(RefCounted* Fname)
     {
-        Module1.ddh(Fname);
+        Module1.OpenFileInHost(Fname);
     }
 
     internal static void ApplyTimeLineViewMode(int Mode)
@@ -1020,9 +1020,9 @@ internal partial class Module1
         // dereferenced.
         if (pElement1 == null || pElement2 == null)
             Module1.AfxThrowInvalidArgException();
-        sbyte* pElement3 = *pElement2;
-        // Returns 1 when dby reports 0, meaning the elements are the same, and 0 otherwise.
-        return Module1.dby(pElement1, pElement3) == 0 ? 1 : 0;
+        sbyte* pText = *pElement2;
+        // Returns 1 when CompareHostString reports 0, meaning the elements are the same, and 0 otherwise.
+        return Module1.CompareHostString(pElement1, pText) == 0 ? 1 : 0;
     }
 
     internal static unsafe MCTransfer* AsTransferPointer(MCTransfer* transfer)

@@ -18,7 +18,7 @@ internal static partial class Module1
     internal static int UserPrivileges;
     internal static readonly HashSet<SLFeatures.eAllowedFeature> AllowedFeatures = new HashSet<SLFeatures.eAllowedFeature>();
 
-    internal static bool aaf;
+    internal static bool s_bPageModifiedShown;
     internal static ulong s_ulSLSpaceQuota;
     internal static ulong s_ulSLSpaceQuotaUsed;
     internal static int s_nThreadsCreatingImages;
@@ -81,9 +81,9 @@ internal static partial class Module1
         return AllowedFeatures.Contains(feature);
     }
 
-    internal static unsafe void ddg(ATL.RefCounted* strValue, sbyte* pSrc) { }
-    internal static unsafe void ddh(ATL.RefCounted* strFileName) { }
-    internal static unsafe int dby(ATL.RefCounted* pElement1, sbyte* pElement2) => 0;
+    internal static unsafe void AssignHostString(ATL.RefCounted* strValue, sbyte* pSrc) { }
+    internal static unsafe void OpenFileInHost(ATL.RefCounted* strFileName) { }
+    internal static unsafe int CompareHostString(ATL.RefCounted* pElement1, sbyte* pElement2) => 0;
     internal static unsafe sbyte* GetConnectionString(sbyte* szDBFilePath, sbyte* szSQLDBName) => null;
     internal static unsafe int RenderImage(int nImageID, char* strParam) => 0;
     internal static unsafe char* DownloadToSLInternal(char* szFileParam) => null;
