@@ -1353,12 +1353,12 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe void ClearJpList(std.BstrMap *self)
+  internal static unsafe void ClearBstrMap(std.BstrMap *self)
   {
     ClearBstrTree((std.BstrTreeBase*)self, (std.BstrAllocator*)self);
   }
 
-  internal static unsafe void FreeJqBstr(std.BstrEntry* self)
+  internal static unsafe void FreeBstrEntry(std.BstrEntry* self)
   {
     uint data;
     _bstr_t* bstr = (_bstr_t*)((nint)self + 8);
@@ -1370,17 +1370,17 @@ internal partial class Module1
     }
   }
 
-  internal static unsafe std.BstrMap* InitJpList(std.BstrMap* self)
+  internal static unsafe std.BstrMap* InitBstrMap(std.BstrMap* self)
   {
     *(int*)self = 0;
     *(int*)((nint)self + 4) = 0;
-    *(int*)self = (int)CreateJuHead((std.BstrAllocator*)self);
+    *(int*)self = (int)CreateBstrMapHead((std.BstrAllocator*)self);
     return self;
   }
 
-  internal static unsafe std.BstrNode* CreateJuHead(std.BstrAllocator* _Al)
+  internal static unsafe std.BstrNode* CreateBstrMapHead(std.BstrAllocator* _Al)
   {
-    std.BstrNode* head = AllocateJuNodes(_Al, 1u);
+    std.BstrNode* head = AllocateBstrNodes(_Al, 1u);
     *(int*)head = (int)head;
     *(int*)((nint)head + 4) = (int)head;
     *(int*)((nint)head + 8) = (int)head;
@@ -1389,7 +1389,7 @@ internal partial class Module1
     return head;
   }
 
-  internal static unsafe std.BstrNode* AllocateJuNodes(std.BstrAllocator* self, uint _Count)
+  internal static unsafe std.BstrNode* AllocateBstrNodes(std.BstrAllocator* self, uint _Count)
   {
     if (_Count > 153391689u)
     {
@@ -1412,21 +1412,21 @@ internal partial class Module1
     return (std.BstrNode*)memory;
   }
 
-  internal static unsafe void EraseJuTree(std.BstrTreeBase* self, std.BstrAllocator* _Al, std.BstrNode* _Rootnode)
+  internal static unsafe void EraseBstrTree(std.BstrTreeBase* self, std.BstrAllocator* _Al, std.BstrNode* _Rootnode)
   {
     if (*(sbyte*)((nint)_Rootnode + 13) == 0)
     {
       do
       {
-        EraseJuTree(self, _Al, (std.BstrNode*)*(int*)((nint)_Rootnode + 8));
+        EraseBstrTree(self, _Al, (std.BstrNode*)*(int*)((nint)_Rootnode + 8));
         std.BstrNode* node = _Rootnode;
         _Rootnode = (std.BstrNode*)*(int*)_Rootnode;
-        FreeJuNode(_Al, node);
+        FreeBstrNode(_Al, node);
       }while (*(sbyte*)((nint)_Rootnode + 13) == 0);
     }
   }
 
-  internal static unsafe void FreeJuNode(std.BstrAllocator* _Al, std.BstrNode * _Ptr)
+  internal static unsafe void FreeBstrNode(std.BstrAllocator* _Al, std.BstrNode * _Ptr)
   {
     uint data;
     _bstr_t* bstr;
@@ -1441,12 +1441,12 @@ internal partial class Module1
     delete((void*)_Ptr, 28u);
   }
 
-  internal static unsafe void ClearKdList(std.BstrList* self)
+  internal static unsafe void ClearBstrList(std.BstrList* self)
   {
-    FreeKcBuffer((std.BstrListBuffer*)self);
+    FreeBstrListBuffer((std.BstrListBuffer*)self);
   }
 
-  internal static unsafe void FreeKcBuffer(std.BstrListBuffer* self)
+  internal static unsafe void FreeBstrListBuffer(std.BstrListBuffer* self)
   {
     uint buffer = (uint)(*(int*)((nint)self + 4));
     if (buffer != 0u)

@@ -336,7 +336,7 @@ internal static partial class Module1
     internal static unsafe void ClearBstrTree(std.BstrTreeBase* tree, std.BstrAllocator* al)
     {
         std.BstrNode* head = *(std.BstrNode**)tree;
-        EraseJuTree(tree, al, *(std.BstrNode**)((byte*)head + 4));
+        EraseBstrTree(tree, al, *(std.BstrNode**)((byte*)head + 4));
         @delete(head, 28u);
         *(int*)tree = 0;
         *(int*)((byte*)tree + 4) = 0;
