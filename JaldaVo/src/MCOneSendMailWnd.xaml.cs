@@ -1440,17 +1440,17 @@ namespace JaldaVo
             double dDiffTop = PtCurrent.Y - _ptResizeMouseDown.Y;
             double dHCurrent = _ptResizeMouseDown.Y + dDiffTop + _dResizeDiffHeight;
 
-            // dMax is the height of everything except the scroller row, 795 - 360 = 435 by
-            // default; despite its name it is the base for the lower bound.
-            double dMax = _dFullDlgHeight - _dGridLengthOptionScroller.Value;
-            // dMin is the height at which the whole options content fits without scrolling, and
-            // serves as the upper bound.
-            double dMin = dMax + m_OptionsScroller.ScrollableHeight + m_OptionsScroller.ViewportHeight;
+            // dBaseHeight is the height of everything except the scroller row, 795 - 360 = 435 by
+            // default; it is the base for the lower bound.
+            double dBaseHeight = _dFullDlgHeight - _dGridLengthOptionScroller.Value;
+            // dMaxHeight is the height at which the whole options content fits without scrolling,
+            // and serves as the upper bound.
+            double dMaxHeight = dBaseHeight + m_OptionsScroller.ScrollableHeight + m_OptionsScroller.ViewportHeight;
             // min size - must be adjusted if the Options-list is changed/extended
-            dHCurrent = Math.Max(dHCurrent, dMax + 155);
+            dHCurrent = Math.Max(dHCurrent, dBaseHeight + 155);
             // Applied after the lower bound, so if the content is shorter than 155 the upper bound
             // wins.
-            dHCurrent = Math.Min(dHCurrent, dMin);
+            dHCurrent = Math.Min(dHCurrent, dMaxHeight);
             if (this.Height != dHCurrent)
             {
                 this.Height = dHCurrent;

@@ -845,14 +845,12 @@ namespace StudioLineDB
                 return false;
             }
             DBConnection.InfoMessage += new System.Data.SqlClient.SqlInfoMessageEventHandler(BackupProgress);
-            bool bErrorRes = false;
-            bool bRes = false;
+            bool bSucceeded = false;
+            bool bFailed = false;
             bool bMovedBackup = false;
             bool bMovedLog = false;
             bool bDoMoveFiles = false;
             bool bDoRebuildIndex = false;
-            // Naming: bErrorRes is true on success and bRes is its inverse, which is why the
-            // method returns !bRes.
             if (strToBackupFile.Length > 0)
             {
                 if (bFullBackup)
@@ -894,9 +892,9 @@ namespace StudioLineDB
                 {
                     strSQL += " WITH COPY_ONLY ";
                 }
-                bErrorRes = ExecuteSQLNonQuery(DBConnection, strSQL, ref strResponse, 0);
-                bRes = !bErrorRes;
-                if (bErrorRes)
+                bSucceeded = ExecuteSQLNonQuery(DBConnection, strSQL, ref strResponse, 0);
+                bFailed = !bSucceeded;
+                if (bSucceeded)
                 {
                     strResponse += "BackupSQLDB: Backup ok";
 
@@ -914,7 +912,7 @@ namespace StudioLineDB
                     // This shrink is tied to a rebuild without a shrink already done. The data
                     // file path is the backup path minus its ".backup" suffix. The integer ratio
                     // must exceed 2, for example 9 GB against 4 GB of backup.
-                    if (bDoRebuildIndex & bErrorRes & !bShrinkDB)
+                    if (bDoRebuildIndex & bSucceeded & !bShrinkDB)
                     {
                         try
                         {
@@ -948,20 +946,20 @@ namespace StudioLineDB
             // After a successful full backup, the stale log file is deleted first.
             if (strBackupLogFile.Length > 0)
             {
-                if (!bRes)
+                if (!bFailed)
                 {
-                    if (bErrorRes & bFullBackup)
+                    if (bSucceeded & bFullBackup)
                     {
                        TryDeleteFile(strBackupLogFile);
                     }
                     string dummy = "";
                     bool LogBackupRes = BackupLog(strServer, strDBName, strBackupLogFile, bFullBackup, ref dummy);
                     strResponse += dummy;
-                    bRes = !LogBackupRes;
+                    bFailed = !LogBackupRes;
                 }
             }
             ReleaseSQLConnection(DBConnection);
-            return !bRes;
+            return !bFailed;
         }
 
         public bool RebuildIndexForSQLDB(string strServer, string strDBName, ref string strResponse, int nRebuildIndex)
@@ -974,7 +972,7 @@ namespace StudioLineDB
 
             // This stays true unless a full-table rebuild or the table enumeration fails. Failures
             // in the selective path fall back to a full rebuild instead.
-            bool bErrorRes = true;
+            bool bSucceeded = true;
             string strSQL = string.Format("USE {0}; SELECT name FROM sys.Tables;", QuoteSqlName(strDBName));
             System.Data.SqlClient.SqlDataReader myReader = ExecuteSQLReadingQuery(DBConnection, strSQL, ref strResponse);
             if (myReader != null)
@@ -1057,7 +1055,7 @@ namespace StudioLineDB
                                 string strSQLREbuild = string.Format("USE {0}; ALTER INDEX ALL ON {1} REBUILD; ", QuoteSqlName(strDBName), QuoteSqlName(strTable));
                                 if (!ExecuteSQLNonQuery(DBConnection1, strSQLREbuild, ref strError, 0))
                                 {
-                                    bErrorRes = false;
+                                    bSucceeded = false;
                                     strResponse += strError;
                                 }
                             }
@@ -1065,7 +1063,7 @@ namespace StudioLineDB
                     }
                     catch (Exception e)
                     {
-                        bErrorRes = false;
+                        bSucceeded = false;
                         strResponse += e.Message;
                     }
                     ReleaseSQLConnection(DBConnection1);
@@ -1073,10 +1071,10 @@ namespace StudioLineDB
             }
             else
             {
-                bErrorRes = false;
+                bSucceeded = false;
             }
             ReleaseSQLConnection(DBConnection);
-            return bErrorRes;
+            return bSucceeded;
         }
 
         public bool RestoreSQLDB(string strServer, string strDBName, string strFromBackupFile, string strFromLogBackupFile,
