@@ -98,8 +98,7 @@ internal partial class Module1
     internal static unsafe CManaged* AsManagedPointer(
       CManaged* managed)
     {
-        CManaged* managedPtr = managed;
-        return managedPtr;
+        return managed;
     }
 
     /// <summary>
@@ -179,34 +178,29 @@ internal partial class Module1
 
     internal static unsafe void SetAlbumTreeHandle(WindowHandle* hWnd)
     {
-        nint hWnd1 = (IntPtr) (void*) hWnd;
-        WPFPageHost.hostedPage.mc.AlbumTree = hWnd1;
+        WPFPageHost.hostedPage.mc.AlbumTree = (IntPtr) (void*) hWnd;
     }
 
     internal static unsafe void SetThumbsViewHandle(WindowHandle* hWnd)
     {
         // The result of GetParent is not used; only the handle itself is stored.
         Module1.GetParent(hWnd);
-        nint hWnd1 = (IntPtr) (void*) hWnd;
-        WPFPageHost.hostedPage.mc.ThumbsView = hWnd1;
+        WPFPageHost.hostedPage.mc.ThumbsView = (IntPtr) (void*) hWnd;
     }
 
     internal static unsafe void SetMetaViewHandle(WindowHandle* hWnd)
     {
-        nint hWnd1 = (IntPtr) (void*) hWnd;
-        WPFPageHost.hostedPage.mc.MetaView = hWnd1;
+        WPFPageHost.hostedPage.mc.MetaView = (IntPtr) (void*) hWnd;
     }
 
     internal static unsafe void SetGeoViewDialogHandle(WindowHandle* hWnd)
     {
-        nint hWnd1 = (IntPtr) (void*) hWnd;
-        WPFPageHost.hostedPage.mc.GeoViewDialogWnd = hWnd1;
+        WPFPageHost.hostedPage.mc.GeoViewDialogWnd = (IntPtr) (void*) hWnd;
     }
 
     internal static unsafe void SetTagsViewHandle(WindowHandle* hWnd)
     {
-        nint hWnd1 = (IntPtr) (void*) hWnd;
-        WPFPageHost.hostedPage.mc.TagsView = hWnd1;
+        WPFPageHost.hostedPage.mc.TagsView = (IntPtr) (void*) hWnd;
     }
 
     internal static unsafe void SetFilterWindowHandles(WindowHandle* hWnd, WindowHandle* hWndRight)
@@ -221,8 +215,7 @@ internal partial class Module1
         // zero again. The other IfUnset setters follow the same rule.
         if ((IntPtr) WPFPageHost.hostedPage.mc.TimeLineTree == new IntPtr())
         {
-            nint hWnd1 = (IntPtr) (void*) hWnd;
-            WPFPageHost.hostedPage.mc.TimeLineTree = hWnd1;
+            WPFPageHost.hostedPage.mc.TimeLineTree = (IntPtr) (void*) hWnd;
         }
     }
 
@@ -230,8 +223,7 @@ internal partial class Module1
     {
         if ((IntPtr) WPFPageHost.hostedPage.mc.FilterView == new IntPtr())
         {
-            nint hWnd1 = (IntPtr) (void*) hWnd;
-            WPFPageHost.hostedPage.mc.FilterView = hWnd1;
+            WPFPageHost.hostedPage.mc.FilterView = (IntPtr) (void*) hWnd;
         }
     }
 
@@ -239,8 +231,7 @@ internal partial class Module1
     {
         if ((IntPtr) WPFPageHost.hostedPage.mc.WebView == new IntPtr())
         {
-            nint hWnd1 = (IntPtr) (void*) hWnd;
-            WPFPageHost.hostedPage.mc.WebView = hWnd1;
+            WPFPageHost.hostedPage.mc.WebView = (IntPtr) (void*) hWnd;
         }
     }
 
@@ -248,8 +239,7 @@ internal partial class Module1
     {
         if ((IntPtr) WPFPageHost.hostedPage.mc.WebLayoutView == new IntPtr())
         {
-            nint hWnd1 = (IntPtr) (void*) hWnd;
-            WPFPageHost.hostedPage.mc.WebLayoutView = hWnd1;
+            WPFPageHost.hostedPage.mc.WebLayoutView = (IntPtr) (void*) hWnd;
         }
     }
 
@@ -257,8 +247,7 @@ internal partial class Module1
     {
         if ((IntPtr) WPFPageHost.hostedPage.mc.CollagenView == new IntPtr())
         {
-            nint hWnd1 = (IntPtr) (void*) hWnd;
-            WPFPageHost.hostedPage.mc.CollagenView = hWnd1;
+            WPFPageHost.hostedPage.mc.CollagenView = (IntPtr) (void*) hWnd;
         }
     }
 
@@ -266,8 +255,7 @@ internal partial class Module1
     {
         if ((IntPtr) WPFPageHost.hostedPage.mc.FilteredIAView == new IntPtr())
         {
-            nint hWnd1 = (IntPtr) (void*) hWnd;
-            WPFPageHost.hostedPage.mc.FilteredIAView = hWnd1;
+            WPFPageHost.hostedPage.mc.FilteredIAView = (IntPtr) (void*) hWnd;
         }
     }
 
@@ -275,8 +263,7 @@ internal partial class Module1
     {
         if ((IntPtr) WPFPageHost.hostedPage.mc.ObjectTreeView == new IntPtr())
         {
-            nint hWnd1 = (IntPtr) (void*) hWnd;
-            WPFPageHost.hostedPage.mc.ObjectTreeView = hWnd1;
+            WPFPageHost.hostedPage.mc.ObjectTreeView = (IntPtr) (void*) hWnd;
         }
     }
 
@@ -1027,9 +1014,7 @@ internal partial class Module1
 
     internal static unsafe MCTransfer* AsTransferPointer(MCTransfer* transfer)
     {
-        MCTransfer* mcTransferPtr1 = transfer;
-        MCTransfer* mcTransferPtr2 = mcTransferPtr1;
-        return mcTransferPtr2;
+        return transfer;
     }
 
     internal static unsafe void NoOpTransferRelease(MCTransfer* transfer)

@@ -504,15 +504,12 @@ internal partial class Module1
 
   internal static nint WebViewWndSourceHook(nint hwnd, int msg, nint wParam, nint lParam, ref bool handled)
   {
-    nint result;
     if (msg != 135)
     {
-      nint notHandled = new System.IntPtr(0);
-      return notHandled;
+      return new System.IntPtr(0);
     }
     handled = true;
-    result = new System.IntPtr(140);
-    return result;
+    return new System.IntPtr(140);
   }
 
   /// <summary>
@@ -872,7 +869,7 @@ internal partial class Module1
 
   internal static unsafe void ClearPresetList(SLWpfFilterPresets* self)
   {
-    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    if (GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
     {
       GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).ClearFilterPresetList();
     }
@@ -880,7 +877,7 @@ internal partial class Module1
 
   internal static unsafe void SetCopyButtonPressed2(SLWpfFilterPresets* self, [MarshalAs(UnmanagedType.U1)] bool bPressed)
   {
-    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    if (GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
     {
       GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).SetCopyButtonPressed(bPressed);
     }
@@ -888,7 +885,7 @@ internal partial class Module1
 
   internal static unsafe void SetSaveButtonState2(SLWpfFilterPresets* self, [MarshalAs(UnmanagedType.U1)] bool bEnabled)
   {
-    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    if (GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
     {
       GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).SetSaveButtonState(bEnabled);
     }
@@ -896,7 +893,7 @@ internal partial class Module1
 
   internal static unsafe void AddFilterPreset(SLWpfFilterPresets* self, sbyte* szFilterID, sbyte* szPresetName, sbyte* szFilters)
   {
-    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    if (GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
     {
       GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).AddFilterPreset(new string(szFilterID), new string(szPresetName), new string(szFilters));
     }
@@ -904,7 +901,7 @@ internal partial class Module1
 
   internal static unsafe void SelectFilterPreset(SLWpfFilterPresets* self, sbyte* szFilterID)
   {
-    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    if (GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
     {
       GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).SelectFilterPreset(new string(szFilterID));
     }
@@ -912,7 +909,7 @@ internal partial class Module1
 
   internal static unsafe void SetFilterPresetItemData(SLWpfFilterPresets* self, sbyte* szFilterID, sbyte* szPresetName, sbyte* szFilters)
   {
-    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    if (GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
     {
       GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).SetItemData(new string(szFilterID), new string(szPresetName), new string(szFilters));
     }
@@ -920,7 +917,7 @@ internal partial class Module1
 
   internal static unsafe void DeleteFilterPreset(SLWpfFilterPresets* self, sbyte* szFilterID)
   {
-    if ((object)GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
+    if (GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)) != null)
     {
       GetFilterPresets((FilterPresetsHandle*)(*(int*)((nint)self + 4) + 36)).DeleteFilterPreset(new string(szFilterID));
     }
@@ -965,7 +962,7 @@ internal partial class Module1
   {
     nint handlePtr = new System.IntPtr(*(int*)self);
     System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)handlePtr;
-    gcHandle.Target = (object)presets;
+    gcHandle.Target = presets;
     return self;
   }
 
@@ -983,7 +980,7 @@ internal partial class Module1
   [System.Security.SecuritySafeCritical]
   internal static unsafe FilterPresetsHandle* AllocFilterPresetsHandle(FilterPresetsHandle* self)
   {
-    System.IntPtr handlePtr = (nint)System.Runtime.InteropServices.GCHandle.Alloc((object)null);
+    System.IntPtr handlePtr = (nint)System.Runtime.InteropServices.GCHandle.Alloc(null);
     *(int*)self = (int)handlePtr.ToPointer();
     return self;
   }

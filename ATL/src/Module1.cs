@@ -129,7 +129,7 @@ internal static partial class Module1
 
     internal static unsafe void ResizeDialogHost(SLWatermarkDlg* b, int cx, int cy)
     {
-        if ((object)GetHostGrid((SmartBuffer*)((byte*)b + 180)) != null)
+        if (GetHostGrid((SmartBuffer*)((byte*)b + 180)) != null)
         {
             ScaleAndResizeHost((SLWPFDlgHost*)((byte*)b + 168), cx, cy);
         }
@@ -356,17 +356,15 @@ internal static partial class Module1
     {
         if (msg != 135)
         {
-            IntPtr result = new IntPtr(0L);
-            return result;
+            return new IntPtr(0L);
         }
         handled = true;
-        IntPtr result2 = new IntPtr(140L);
-        return result2;
+        return new IntPtr(140L);
     }
 
     internal static unsafe void ScaleAndResizeHost(SLWPFDlgHost* b, int nWidth, int nHeight)
     {
-        if ((object)GetHostGrid((SmartBuffer*)((byte*)b + 12)) != null)
+        if (GetHostGrid((SmartBuffer*)((byte*)b + 12)) != null)
         {
             // The IsWindowVisible results are discarded, so these two calls do not affect sizing.
             IsWindowVisible(*(HWND__**)((byte*)WndFromHandle(*(HWND__**)((byte*)b + 16)) + 32));
