@@ -34,7 +34,6 @@ namespace JaldaVo
         /// </summary>
         private async Task<int> TransferMCImages(object _UploadKey, string ImageIDs, long TargetDirID)
         {
-            string receivedData1 = ImageIDs;
             bool transferCancelled = false;
 
             ShowTransferProgress();
@@ -64,7 +63,7 @@ namespace JaldaVo
                 cancellationTokenSource = new CancellationTokenSource();
             }
 
-            WriteLog("Got Community Drop: " + receivedData1);
+            WriteLog("Got Community Drop: " + ImageIDs);
            
             List<System.Threading.Tasks.Task> threads = new List<System.Threading.Tasks.Task>();
             Interlocked.Decrement(ref usingResource);
@@ -80,26 +79,26 @@ namespace JaldaVo
             // Each pass cuts one segment from one "StudioLine:" marker to the next. For
             // "StudioLine:1,2StudioLine:Folder:7" the first pass takes "StudioLine:1,2" and the
             // second takes the rest and sets lastpos to -1 to end the loop.
-            while (lastpos > -1 && (receivedData1.IndexOf("StudioLine:", lastpos) > -1 || receivedData1.StartsWith("Continue:")))
+            while (lastpos > -1 && (ImageIDs.IndexOf("StudioLine:", lastpos) > -1 || ImageIDs.StartsWith("Continue:")))
             {
                 string str = "";
 
                 Interlocked.Increment(ref usingResource);
-                int basepos = receivedData1.IndexOf("StudioLine:", lastpos);
+                int basepos = ImageIDs.IndexOf("StudioLine:", lastpos);
                 // Searching from basepos + 1 skips the marker found at basepos, so posOrig is the
                 // start of the next segment or -1 when this is the last one.
-                int posOrig = receivedData1.IndexOf("StudioLine:", basepos + 1);
+                int posOrig = ImageIDs.IndexOf("StudioLine:", basepos + 1);
                 lastpos = posOrig;
-                if (receivedData1.IndexOf("StudioLine:") > -1)
+                if (ImageIDs.IndexOf("StudioLine:") > -1)
                 {
 
                     if (posOrig > basepos)
                     {
-                        str = receivedData1.Substring(basepos, posOrig - basepos); //do as usual
+                        str = ImageIDs.Substring(basepos, posOrig - basepos); //do as usual
                     }
                     else
                     {
-                        str = receivedData1.Substring(basepos); //finish this process
+                        str = ImageIDs.Substring(basepos); //finish this process
                         lastpos = -1;
                     }
                 }
