@@ -342,10 +342,6 @@ namespace StudioLineDB
 
                         destinationConnection.Close();
                     }
-                    if (!_bIsSQLServer)
-                    {
-                        CloseConnection();
-                    }
 
                     return true;
                 }
