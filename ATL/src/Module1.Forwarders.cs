@@ -127,8 +127,8 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void FillHostString(RefCounted* strValue, string sValue)
     {
-        // The ANSI copy only lives until FreeHGlobal, so AssignHostString must copy the text into strValue
-        // rather than keep pDst.
+        // The ANSI copy only lives until FreeHGlobal, so AssignHostString must copy the text into
+        // strValue rather than keep pDst.
         sbyte* pDst = (sbyte*) (void*) (nint) Marshal.StringToHGlobalAnsi(sValue);
         Module1.AssignHostString(strValue, pDst);
         Marshal.FreeHGlobal((IntPtr) (void*) pDst);
@@ -552,8 +552,8 @@ internal partial class Module1
 
     internal static void UpdatePageModifiedIcon([MarshalAs(UnmanagedType.U1)] bool bModified)
     {
-        // The last value sent is cached in s_bPageModifiedShown, so the icon is only updated when the state
-        // actually changes.
+        // The last value sent is cached in s_bPageModifiedShown, so the icon is only updated when
+        // the state actually changes.
         if (Module1.s_bPageModifiedShown == bModified)
             return;
         WPFPageHost.hostedPage.mc.SetPageModifiedIcon(bModified);
@@ -1008,7 +1008,8 @@ internal partial class Module1
         if (pElement1 == null || pElement2 == null)
             Module1.AfxThrowInvalidArgException();
         sbyte* pText = *pElement2;
-        // Returns 1 when CompareHostString reports 0, meaning the elements are the same, and 0 otherwise.
+        // Returns 1 when CompareHostString reports 0, meaning the elements are the same, and 0
+        // otherwise.
         return Module1.CompareHostString(pElement1, pText) == 0 ? 1 : 0;
     }
 

@@ -583,8 +583,8 @@ namespace JaldaVo
                         if (this.uploadingTask.IsCompleted.Equals(true))
                             this.uploadingTask = null;
                     }
-                    // This balances the increment at the top of each loop pass, but only on the
-                    // success branch.
+                    // This balances the increment at the top of each loop pass; the path that
+                    // gives up after the retries does the same before it returns.
                     Interlocked.Decrement(ref usingResource);
                     if (this.uploadingTask == null)
                     {

@@ -250,9 +250,9 @@ namespace JaldaVo
                                     inputlen += offset;
                                     do
                                     {
-                                        // Full buffers with more data left go through TransformBlock.
-                                        // The last chunk goes through TransformFinalBlock, which adds
-                                        // the PKCS7 padding.
+                                        // Full buffers with more data left go through
+                                        // TransformBlock. The last chunk goes through
+                                        // TransformFinalBlock, which adds the PKCS7 padding.
                                         if (inputlen == intreadblock && fsSource.Position < fsSource.Length)
                                         {
                                             var encryptLength2 = cryptor.TransformBlock(bytesInBlock, 0, inputlen, bytesOutBlock, 0);

@@ -253,7 +253,8 @@ namespace SLApp
 
         private void Media_Opened(object sender, RoutedEventArgs e)
         {
-            // mediaPlayerIsPlaying is set to true in the branch that starts playback and cleared by PlayMovie.
+            // mediaPlayerIsPlaying is set to true in the branch that starts playback and cleared
+            // by PlayMovie.
             // Once that has happened, later opens skip both auto-play and the conversion check.
             if (!mediaPlayerIsPlaying)
             {
