@@ -848,7 +848,7 @@ namespace JaldaVo
                                             {
                                                 if (writer != null)
                                                 {
-                                                    Term item = new Term("id", iLastId.ToString());
+                                                    Term item = new Term("id", jj.Id.ToString());
 
                                                     if (rdrIx.DocFreq(item) == 0)
                                                     {
@@ -1018,7 +1018,7 @@ namespace JaldaVo
                                                         // A document is written only when the image is known
                                                         // and its folder path was found. Spaces in the path
                                                         // become '_' so the whole path stays one StringField
-                                                        // term and can be matched by the "Directory:path*"
+                                                        // term and can be matched by the Directory
                                                         // prefix queries.
                                                         if (fType != null && ImgDirs.TryGetValue(fType.DirID, out iID) && iID != null)
                                                         {
@@ -1077,6 +1077,10 @@ namespace JaldaVo
                                                 /* Delete old Imgs */
                                                 if ((deleteOldDocsIdxCnt > 1000) || (iCurrentID == -1) || finished)
                                                 {
+                                                    // After the last row the whole batch leaves Temp,
+                                                    // images without variable rows too.
+                                                    if (iRowCounter >= iRowCount)
+                                                        totalIdx = builder.ToString();
                                                     totalIdx = totalIdx.TrimEnd(new char[] { ',' });
 
                                                     object recsDel = new Object();
@@ -1713,10 +1717,10 @@ namespace JaldaVo
                     }
                     mainQuery.Add(bq, Occur.MUST);
                 }
-                // The Directory value is indexed with '_' in place of spaces. The trailing '*'
-                // makes this a prefix match that includes subfolders.
+                // The Directory value is indexed with '_' in place of spaces. A prefix match
+                // includes subfolders and keeps each backslash of the path as it is.
                 if (!string.IsNullOrEmpty(dir))
-                    mainQuery.Add(new WildcardQuery(new Term("Directory", dir.Replace(' ', '_') + "*")), Occur.MUST);
+                    mainQuery.Add(new PrefixQuery(new Term("Directory", dir.Replace(' ', '_'))), Occur.MUST);
                 TopDocs docs = searcher.Search(mainQuery, 1200000);
                 int allCnt = docs.TotalHits;
                 Trace2Log(string.Format("Lucene: Found {0} items for query: {1}", docs.TotalHits, phrases));
@@ -1788,7 +1792,8 @@ namespace JaldaVo
                     {
                     }
                 }
-                strFilteredIds = builder.ToString();
+                if (rst == null)
+                    strFilteredIds = builder.ToString();
                 if (!string.IsNullOrEmpty(strResultAsImageListSep) && strFilteredIds.Length > strResultAsImageListSep.Length)
                 {
                     strFilteredIds = strFilteredIds.Substring(0, strFilteredIds.Length - strResultAsImageListSep.Length);
@@ -1882,9 +1887,9 @@ namespace JaldaVo
         /// <summary>
         /// Parses strSearch against Cont, or against fldN for each given VarID, and returns up to
         /// MaxResults hits. When exactMatches is given, a hit is kept only if the stored field text
-        /// contains every string.
+        /// contains every string. A dir keeps only hits under that folder.
         /// </summary>
-        public string Searcher(string strSearch, string strResultDBFilePath, string strResultTableName, string strResultAsImageListSep, System.Collections.Generic.List<int> flds = null, System.Collections.Generic.List<string> exactMatches = null)
+        public string Searcher(string strSearch, string strResultDBFilePath, string strResultTableName, string strResultAsImageListSep, System.Collections.Generic.List<int> flds = null, System.Collections.Generic.List<string> exactMatches = null, string dir = null)
         {
             using (IndexReader rdrlocal = DirectoryReader.Open(FSDirectory.Open(IndexPath)))
             {
@@ -1909,6 +1914,10 @@ namespace JaldaVo
                 }
                 TopDocs _docs2 = null;
                 Query qry = parser.Parse(strSearch); // Just work around of strange implementation...
+                // The folder is matched as a prefix term, as in Searcher2: the parser would
+                // lower-case and unescape the path, which is indexed verbatim.
+                if (!string.IsNullOrEmpty(dir))
+                    qry = new BooleanQuery { { qry, Occur.MUST }, { new PrefixQuery(new Term("Directory", dir.Replace(' ', '_'))), Occur.MUST } };
                 TopDocs _docs = searcher.Search(qry, MaxResults);
                 Trace2Log(string.Format("Lucene: Found {0} items for query: {1}", _docs.TotalHits, strSearch));
                 string strFilteredIds = "";
@@ -2362,9 +2371,7 @@ namespace JaldaVo
                         }
                     }
                     subAND = subAND.TrimEnd(new char[] { ' ', '+' });
-                    if (!string.IsNullOrEmpty(dir))
-                        subAND += String.Format(" AND Directory:{0}*", dir.Replace(" ", "_"));
-                    return Searcher(subAND, strResultDBFilePath, strResultTableName, strResultAsImageListSep);
+                    return Searcher(subAND, strResultDBFilePath, strResultTableName, strResultAsImageListSep, null, null, dir);
                 }
             }
             catch (Exception ex2)
@@ -2433,9 +2440,7 @@ namespace JaldaVo
                             }
                         }
                         string strQ = subAND;
-                        if (!string.IsNullOrEmpty(dir))
-                            strQ += String.Format(" AND Directory:{0}*", dir.Replace(" ", "_"));
-                        ret = Searcher(strQ, strResultDBFilePath, strResultTableName, strResultAsImageListSep, vars, exactMatches);
+                        ret = Searcher(strQ, strResultDBFilePath, strResultTableName, strResultAsImageListSep, vars, exactMatches, dir);
                     }
                     else
                     {
@@ -2521,9 +2526,7 @@ namespace JaldaVo
                             strQuery = string.Format("((Cont:\"{0}\"^5) OR (Cont:\"{0}\"~2))", escStr);
                         }
                     }
-                    if (!string.IsNullOrEmpty(dir))
-                        strQuery += string.Format(" AND Directory:{0}*", dir.Replace(" ", "_"));
-                    return Searcher(strQuery, strResultDBFilePath, strResultTableName, strResultAsImageListSep);
+                    return Searcher(strQuery, strResultDBFilePath, strResultTableName, strResultAsImageListSep, null, null, dir);
                 }
             }
             catch (ThreadAbortException ex)
