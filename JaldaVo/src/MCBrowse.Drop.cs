@@ -248,7 +248,7 @@ namespace JaldaVo
 						// start a new session.
 						if (_mutex != null)
 						{
-							_mutex.ReleaseMutex();
+							base.Dispatcher.Invoke(() => _mutex.ReleaseMutex());
 							_mutex.Dispose();
 							_mutex = null;
 						}
@@ -407,6 +407,8 @@ namespace JaldaVo
 			else
 			{
 				e.Handled = true;
+				// The drag data is read here: it is not usable once the drop event has returned.
+				string[] filesDropped = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop);
 				try
 				{
 					await Task.Run(delegate()
@@ -422,7 +424,9 @@ namespace JaldaVo
 							// WaitOne(0) never blocks. The named mutex lets only one drop session
 							// run at a time for this entry assembly name, and later drops fall
 							// through to the errors form instead.
-							gotMutex = _mutex.WaitOne(0);
+							// Taken on the UI thread, where the session's end releases it: a mutex
+							// belongs to the thread that took it.
+							gotMutex = base.Dispatcher.Invoke(() => _mutex.WaitOne(0));
 						}
 						catch (Exception)
 						{
@@ -442,7 +446,6 @@ namespace JaldaVo
 														showTransferIco();
 													}));
 												if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = string.Format("MCDropTransferThread_{0}", _ThreadsCalled++);
-												string[] filesDropped = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop);
 												string[] filesToReceive = new string[0];
 												filesToReceive = new DirectoryInfo(DropDirectory)
 													.EnumerateFiles("*.*", SearchOption.AllDirectories)
