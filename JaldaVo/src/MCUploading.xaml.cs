@@ -49,9 +49,8 @@ namespace JaldaVo
 
         /// <summary>
         /// Resolves the sync service base address, cached in _uriNewTransferService after the first
-        /// successful lookup. Returns null without caching when the settings file is read but holds
-        /// no matching entry, so later calls fetch it again. Only an exception while fetching or
-        /// parsing falls back to the fixed address, and that fallback is not cached either.
+        /// successful lookup. A settings file without the matching entry, or an exception while
+        /// fetching or parsing, falls back to the fixed address, which is not cached.
         /// </summary>
         public static Uri GetNewServiceURI()
         {
@@ -96,7 +95,6 @@ namespace JaldaVo
                         break;
                     }
                 }
-                return null;
             }
             catch { }
             return new Uri(MCSync.ServiceBase, "EmailService/FileTransfer.svc");
@@ -128,8 +126,6 @@ namespace JaldaVo
         {
             using (var mc = new HttpClient())
             {
-                // When the address lookup returns null, BaseAddress stays unset and the relative
-                // request path below cannot be resolved, so the post throws.
                 mc.BaseAddress = SLSync.GetNewServiceURI();
                 mc.DefaultRequestHeaders.Add("User-Agent", "MC Sync API Service");
                 mc.Timeout = TimeSpan.FromMinutes(10);
