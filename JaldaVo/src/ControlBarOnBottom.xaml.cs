@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -345,8 +346,8 @@ namespace JaldaVo
             System.Windows.Point p2 = this.PointFromScreen(l);
             // The format is "@left,top,right,bottom" in this control's coordinates, built from the
             // button's two corners.
-            return "@" + p.X.ToString() + "," +
-                                    p.Y.ToString() + "," + p2.X.ToString() + "," + p2.Y.ToString();
+            return "@" + p.X.ToString(CultureInfo.InvariantCulture) + "," +
+                                    p.Y.ToString(CultureInfo.InvariantCulture) + "," + p2.X.ToString(CultureInfo.InvariantCulture) + "," + p2.Y.ToString(CultureInfo.InvariantCulture);
         }
 
         private void ShowMarkerMenu(object sender, RoutedEventArgs e)
@@ -355,16 +356,16 @@ namespace JaldaVo
             // coordinates.
             System.Windows.Point l = (sender as Button).PointToScreen(new System.Windows.Point(0, 0));
             actH.Perform("ShowMarkerMenu", "@" +
-                l.X.ToString() + "," +
-                l.Y.ToString());
+                l.X.ToString(CultureInfo.InvariantCulture) + "," +
+                l.Y.ToString(CultureInfo.InvariantCulture));
         }
 
         private void ShowFilterMenu(object sender, RoutedEventArgs e)
         {
             System.Windows.Point l = (sender as Button).PointToScreen(new System.Windows.Point(0, 0));
             actH.Perform("ShowFilterMenu", "@" +
-                l.X.ToString() + "," +
-                l.Y.ToString());
+                l.X.ToString(CultureInfo.InvariantCulture) + "," +
+                l.Y.ToString(CultureInfo.InvariantCulture));
         }
 
         private void ShowImageViewer(object sender, RoutedEventArgs e)

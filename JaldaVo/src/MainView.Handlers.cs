@@ -587,7 +587,7 @@ namespace JaldaVo
 			p_br.Y *= dpiY;
 			// Here the rectangle starts at the mouse position and spans the button's size, scaled
 			// by PointsToPixConverter's factors.
-			string strPoints = "@" + p_tl.X.ToString() + "," + p_tl.Y.ToString() + "," + p_br.X.ToString() + "," + p_br.Y.ToString();
+			string strPoints = "@" + p_tl.X.ToString(CultureInfo.InvariantCulture) + "," + p_tl.Y.ToString(CultureInfo.InvariantCulture) + "," + p_br.X.ToString(CultureInfo.InvariantCulture) + "," + p_br.Y.ToString(CultureInfo.InvariantCulture);
 			string tag = "bu_tbidb_misc_msk#12" + strPoints;
 			actH.Perform("MenuClicked", tag);
 		}
