@@ -176,9 +176,8 @@ namespace JaldaVo
             await Task.Run(() =>
             {
 
-                // This overwrites the list built in the loop with the shared copy from the public
-                // folder.
-                File.Copy(@"c:\Users\Public\UIC5_0000.txt", UploadLogPPath + "UIC5_0000.txt", true);
+                // The list built in the loop is copied to the public folder.
+                File.Copy(UploadLogPPath + "UIC5_0000.txt", @"c:\Users\Public\UIC5_0000.txt", true);
 
             });
 
