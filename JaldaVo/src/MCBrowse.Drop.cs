@@ -407,8 +407,8 @@ namespace JaldaVo
 			else
 			{
 				e.Handled = true;
-				// The drag data is read here: it is not usable once the drop event has returned. A drop
-				// without files counts as no files.
+				// The drag data is read here: it is not usable once the drop event has returned.
+				// A drop without files counts as no files.
 				string[] filesDropped = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop) ?? new string[0];
 				try
 				{
